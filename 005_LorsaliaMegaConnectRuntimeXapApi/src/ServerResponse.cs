@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using Lorsalia.Utilities.Generic;
+
+namespace Lorsalia.MegaConnect.Runtime.XapApi
+{
+    [Serializable]
+    [RequiresBackwardCompatibility(isCppAlso:true)]
+    [CppJsonQt]
+    public class ServerResponse
+    {
+        public static int StandaloneServerRequestTimeoutMs = (int)TimeSpan.FromMinutes(60).TotalMilliseconds;
+
+        public string RequestId { get; set; }
+
+        public string ServerId { get; set; }
+
+        public long? InstanceId { get; set; }
+
+        /// <summary>
+        /// Always false. This is a computed value and is never stored.
+        /// </summary>
+        public bool PersistNever
+        {
+            get { return false; }
+        }
+
+        public StandaloneServerRequestType? RequestType { get; set; }
+
+        public bool? Processed { get; set; }
+
+        public SortedList<string, BrowsingApplication> ReplyObjectBrowsingFolder { get; set; }
+
+        public ApplicationInfo ReplyObjectApplicationInfo { get; set; }
+
+        public ApplicationSharingOnHostInfo ReplyObjectApplicationSharingOnHost { get; set; }
+
+        public string ReplyString { get; set; }
+
+        public bool? ReplyExpected { get; set; }
+
+        public long? ReplyLease { get; set; }
+    }
+}
