@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
-using Lorsalia.Utilities.GenericEx2;
 
 
 namespace Lorsalia.Utilities.Generic

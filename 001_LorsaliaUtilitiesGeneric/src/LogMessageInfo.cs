@@ -6,7 +6,7 @@ namespace Lorsalia.Utilities.Generic
     /// <summary>
     /// Specifies how to interpret the data in <see cref="LogMessageInfo"/>.
     /// </summary>
-    public enum LogMessageDescriptorType
+    public enum LogMessageInfoType
     {
         /// <summary>
         /// Use the <see cref="LogMessageInfo.DescriptorName"/> and <see cref="LogMessageInfo.Parameters"/> as input to the the message description system

@@ -4,13 +4,6 @@ using System.ServiceProcess;
 
 namespace Lorsalia.Utilities.Generic
 {
-    public enum SimulationErrorContinuationMode
-    {
-        Continue,
-        AbortSimulationObject,
-        AbortSimulation
-    }
-
     public enum SimulationTraceLevelOption
     {
         None,
@@ -345,5 +338,17 @@ namespace Lorsalia.Utilities.Generic
         IdleViaPerformanceCounter = 0x00000001,
 
         Default = None,
+    }
+
+    /// <summary>
+    /// How the command-line parser treats an option.
+    /// </summary>
+    [Flags]
+    public enum CommandOptionFlag
+    {
+        None = 0,
+        Required = 1,
+        CannotBeBlank = 2,
+        HideInUsage = 4,
     }
 }

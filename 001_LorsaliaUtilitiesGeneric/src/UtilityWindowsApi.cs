@@ -13,14 +13,6 @@ using Label = System.Windows.Controls.Label;
 
 namespace Lorsalia.Utilities.Generic
 {
-    public enum TimeRange
-    {
-        Day,
-        Week,
-        Month,
-        Year
-    }
-
     public delegate void StatusMessageHandlerFunction(String message);
 
     /// <summary>
