@@ -339,11 +339,11 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
 
         private static Dictionary<SqlErrorCodes, string> s_SqlErrorMessages = new Dictionary<SqlErrorCodes, string>
         {
-             {SqlErrorCodes.SqlServerNotFound, "Unable to connect to the server.  Please check the server name and that SQL is running on that machine."},
-             {SqlErrorCodes.BadServerName, "Unable to connect to the server.  Please check the server name"},
-             {SqlErrorCodes.ServicePaused, "Unable to connect to the server. The SQL Service is paused"},
+             {SqlErrorCodes.CannnotConnectToServer, "Unable to connect to the server.  Please check the server name and that SQL is running on that machine."},
+             {SqlErrorCodes.InstanceSpecificError, "Unable to connect to the server.  Please check the server name"},
+             {SqlErrorCodes.SqlServicePaused, "Unable to connect to the server. The SQL Service is paused"},
              {SqlErrorCodes.LoginFailed, "Unable to connect to the server. Login failure.  Please check the database credentials"},
-             {SqlErrorCodes.CannotOpenUserDefaultDatabaseInSingleUserMode, "Unable to connect to the server. The server is in single user mode."},
+             {SqlErrorCodes.LoginFailedInSingleUserMode, "Unable to connect to the server. The server is in single user mode."},
              {SqlErrorCodes.LoginFailedAccountDisabled, "Unable to connect to the server. The account is disabled"},
              {SqlErrorCodes.LoginFailedAccountLockedOut, "Unable to connect to the server. The account is locked out"},
              {SqlErrorCodes.LoginFailedPasswordExpired, "Unable to connect to the server. The password has expired"},

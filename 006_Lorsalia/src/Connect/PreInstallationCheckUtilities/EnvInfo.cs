@@ -1,5 +1,3 @@
-using Lorsalia.Connect.ConnectUtilities;
-using Lorsalia.Utilities.Logging;
 using System.DirectoryServices.ActiveDirectory;
 using System.Security.Principal;
 

@@ -476,7 +476,7 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
             EnvironmentInfo(result);
             RunTest(result, "WMIIsRunning", td =>
             {
-                var si = SystemInformationClassFactory.GetSystemInformation(null, null, null, null, SystemInfoItem.All & ~(SystemInfoItem.AssemblyList | SystemInfoItem.NetworkInfo | SystemInfoItem.InstalledSoftware), 0, 0, true);
+                var si = SystemInformationClassFactory.GetSystemInformation(null, null, null, null, SystemInfoItem.All, 0, 0, true);
                 AddItem(td, "SystemInformation", si.ToXml().Root);
 
             }
@@ -1075,7 +1075,7 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
         }
 
 
-        public const string SERVICE_NAME = "LorsaliaConnectConfigurationAnalyzerService";
+        public const string SERVICE_NAME = "BraraRia";
         public const string SERVICE_EXECUTABLE = "LorsaliaConnectConfigurationAnalyzerService.exe";
         public const string UI_EXECUTABLE = "LorsaliaConnectConfigurationAnalyzer.exe";
         internal static string ServiceExePath
@@ -1419,7 +1419,7 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
             {
                 sr.Analysis = "Lorsalia Connect is unable to run on this system.  Please verify the entered settings and hardware configuration. If necessary, run the test again with \"Extended Checks\" enabled and send the \"details\" to customer support.";
             }
-            else if (testResult == TestResult.Success)
+            else if (testResult == TestResult.Passed)
             {
                 sr.Analysis = "Analysis Succeeded";
             }
@@ -1533,7 +1533,7 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
                       }
                       catch (Lorsalia.Utilities.Generic.AuthenticationException e)
                       {
-                          if (e.ErrorId == AuthenticationErrorId.BAD_PASSWORD)
+                          if (e.ErrorId == AuthenticationErrorId.InvalidPassword)
                           {
                               badPassword = true;
                           }
