@@ -84,7 +84,7 @@ namespace Lorsalia.Utilities.Generic
             searcher.AddToFilter(new ActiveDirectoryHelper.FilterItem() { PropertyName = propertyName, PropertyValue = propertyValue, Operator = operatorText });
         }
 
-        public static string GetStdLoginName(this UserPrincipal up, bool allowImplicitPrincipalName)
+        public static string GetStdLoginName(this UserPrincipal up, bool allowImplicitPrincipalName = false)
         {
             // Machine accounts are qualified as "server\name" instead of by a principal name.
             if (up.Context.ContextType == ContextType.Machine)

@@ -1003,7 +1003,13 @@ namespace Lorsalia.Utilities.Generic
          Debugging.AlwaysAssert(UtilityError.TheHelperProvidedByTheActivedirectorysetMustBeUsed, false);
       }
 
-      public virtual List<ActiveDirectoryGroup> AuthenticateUserAndGetGroups(string user, string password, bool allowImplicitPrincipalName)
+      public virtual List<ActiveDirectoryGroup> AuthenticateUserAndGetGroups(string user, string password, bool allowImplicitPrincipalName = false)
+      {
+         Debugging.AlwaysAssert(UtilityError.TheHelperProvidedByTheActivedirectorysetMustBeUsed, false);
+         return null;
+      }
+
+      public virtual DirectoryEntry GetDirectoryEntry()
       {
          Debugging.AlwaysAssert(UtilityError.TheHelperProvidedByTheActivedirectorysetMustBeUsed, false);
          return null;

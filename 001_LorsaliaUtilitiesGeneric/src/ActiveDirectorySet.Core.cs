@@ -508,6 +508,7 @@ namespace Lorsalia.Utilities.Generic
 			{
 				UserPrincipal foundUserPrincipal = null;
 				bool upnSuffixUsed = false;
+				var nameToFind = domainQualifiedNameOrDomainName;
 				try
 				{
 					using (var helper = pool.Get())
@@ -520,11 +521,11 @@ namespace Lorsalia.Utilities.Generic
 						{
 							dnsOrNetBios = true;
 							foundUserPrincipal = UserPrincipal.FindByIdentity(helper.Context, userName);
-							domainQualifiedNameOrDomainName = userName + "@" + pool.FullInfo.DnsName;
+							nameToFind = userName + "@" + pool.FullInfo.DnsName;
 						}
 						if (foundUserPrincipal == null)
 						{
-							foundUserPrincipal = UserPrincipal.FindByIdentity(helper.Context, domainQualifiedNameOrDomainName);
+							foundUserPrincipal = UserPrincipal.FindByIdentity(helper.Context, nameToFind);
 							if (foundUserPrincipal != null)
 							{
 								upnSuffixUsed = !dnsOrNetBios;

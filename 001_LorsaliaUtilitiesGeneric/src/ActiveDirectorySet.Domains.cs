@@ -70,7 +70,7 @@ namespace Lorsalia.Utilities.Generic
 		private static extern int DsGetDcName(
 			[MarshalAs(UnmanagedType.LPTStr)] string ComputerName,
 			[MarshalAs(UnmanagedType.LPTStr)] string DomainName,
-			[In] int DomainGuid,
+			[In] IntPtr DomainGuid,
 			[MarshalAs(UnmanagedType.LPTStr)] string SiteName,
 			DSGETDCNAME_FLAGS Flags,
 			out IntPtr pDOMAIN_CONTROLLER_INFO);
@@ -120,7 +120,7 @@ namespace Lorsalia.Utilities.Generic
 						// cache without network calls, as the flag's own comment states.
 						flags |= DSGETDCNAME_FLAGS.DS_BACKGROUND_ONLY;
 					}
-					var ret = DsGetDcName(null, domain, 0, controllerParam, flags, out infoPtr);
+					var ret = DsGetDcName(null, domain, IntPtr.Zero, controllerParam, flags, out infoPtr);
 					if (ret == 0)
 					{
 						info = (DOMAIN_CONTROLLER_INFO)Marshal.PtrToStructure(infoPtr, typeof(DOMAIN_CONTROLLER_INFO));
@@ -341,12 +341,17 @@ namespace Lorsalia.Utilities.Generic
 			DNS_NAME = 0x00020000, /* DomainName is expressed as a DNS name */
 			FLAT_NAME = 0x00010000, /* DomainName is expressed as a flat name */
 			GUID = 0x000000FF,
+			DS_DOMAIN_NAME = ANY_NAME,
+			DS_NT4_ACCOUNT_NAME = ANY_NAME,
 		}
 
 		public enum DS_RETURN_NAME : uint
 		{
 			DNS_NAME = 0x40000000, /* Return the DC name in DNS format */
 			FLAT_NAME = 0x80000000, /* Return the DC name in NetBios format */
+			DOMAIN_DNS = DNS_NAME,
+			DOMAIN_FLAT = FLAT_NAME,
+			DS_RETURN_DNS_NAME = DNS_NAME,
 		}
 	}
 }

@@ -135,7 +135,7 @@ namespace Lorsalia.Utilities.Generic
 				up?.Dispose();
 			}
 
-			public override List<ActiveDirectoryGroup> AuthenticateUserAndGetGroups(string user, string password, bool allowImplicitPrincipalName)
+			public override List<ActiveDirectoryGroup> AuthenticateUserAndGetGroups(string user, string password, bool allowImplicitPrincipalName = false)
 			{
 				return Authenticate(user, password, true, out UserPrincipal up, allowImplicitPrincipalName, debugStream: null);
 			}

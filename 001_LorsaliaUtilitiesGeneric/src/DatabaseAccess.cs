@@ -6,7 +6,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Data.Common;
 using System.Data;
-using GenericUtilities;
 
 namespace Lorsalia.Utilities.Generic
 {
@@ -89,7 +88,7 @@ namespace Lorsalia.Utilities.Generic
         static private void RequireParam(CommandDescription desc, string name)
         {
             CommandLineOption<string> opt = desc.Lookup<string>(name);
-            Debugging.AlwaysAssertNoStack(GenericUtilities.UtilityError.NotSpecified, !string.IsNullOrEmpty(opt.Value), name);
+            Debugging.AlwaysAssertNoStack(UtilityError.NotSpecified, !string.IsNullOrEmpty(opt.Value), name);
         }
         public static DatabaseAccess CreateDatabaseAccess(CommandDescription desc)
         {
@@ -249,8 +248,8 @@ namespace Lorsalia.Utilities.Generic
                 // The pattern also captures a minus sign, so "{-1}" reaches these checks and fails
                 // them instead of passing through as literal text. Indices must lie in
                 // 0..subts.Length-1.
-                Debugging.AlwaysAssert(GenericUtilities.UtilityError.ParameterMustBeMoreThanOrEqualZero, 0 <= val);
-                Debugging.AlwaysAssert(GenericUtilities.UtilityError.ParameterTooLarge, val < subts.Length);
+                Debugging.AlwaysAssert(UtilityError.ParameterMustBeMoreThanOrEqualZero, 0 <= val);
+                Debugging.AlwaysAssert(UtilityError.ParameterTooLarge, val < subts.Length);
                 if (match.Groups[2].Value == ":s")
                 {
                     return subts[val].ToString();
@@ -919,7 +918,7 @@ namespace Lorsalia.Utilities.Generic
                     {
                         bn = Path.Combine(scriptDirectory, bn);
                     }
-                    Debugging.AlwaysAssert(GenericUtilities.UtilityError.CannotFindIncludeScript, File.Exists(bn), bn);
+                    Debugging.AlwaysAssert(UtilityError.CannotFindIncludeScript, File.Exists(bn), bn);
                     using (TextReader tr = new StreamReader(bn))
                     {
                         ExecuteScript(tr, scriptDirectory);
@@ -929,7 +928,7 @@ namespace Lorsalia.Utilities.Generic
                 {
                     // A block that mentions ":r" but has no ":r <path>" at its end always fails
                     // this assertion.
-                    Debugging.AlwaysAssert(GenericUtilities.UtilityError.CannotParseFilenameCommand, false);
+                    Debugging.AlwaysAssert(UtilityError.CannotParseFilenameCommand, false);
                 }
             }
             else
@@ -1033,7 +1032,7 @@ namespace Lorsalia.Utilities.Generic
             // "(-1)", so the caller's SQL still has a valid IN list.
             if (!vals.Any())
             {
-                Debugging.AlwaysAssert(GenericUtilities.UtilityError.InoperatorvalueLongInvokedWithAnEmptyList, emptyListValue.HasValue);
+                Debugging.AlwaysAssert(UtilityError.InoperatorvalueLongInvokedWithAnEmptyList, emptyListValue.HasValue);
                 vals = new long[] { emptyListValue.Value };
             }
             return InOperatorValue<long>(vals, g => g.ToString(), false);

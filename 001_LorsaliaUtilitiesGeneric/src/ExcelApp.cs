@@ -342,15 +342,15 @@ namespace Lorsalia.Utilities.Generic {
             var datacols = 0;
             // Rows go out in chunks of 10000 so that each array handed to Excel stays bounded.
             // Only the first chunk carries the header row, because headersCount is still zero
-            // then. After that, headersCount counts the data rows already written and serves as
-            // the row offset for the next chunk.
+            // then. After that, headersCount counts the rows already written, header included,
+            // and serves as the row offset for the next chunk.
             foreach (var chunk in data.PartitionToChunksOfSize(10000)) {
                 var array = PrepareData(allColumns, chunk, headersCount == 0);
                 var datarows = array.GetUpperBound(0);
                 datacols = array.GetUpperBound(1);
                 ws.Range[ws.Cells[1 + sendToRow + headersCount, 1 + sendToCol],
                                 ws.Cells[sendToRow + datarows + 1 + headersCount, datacols + 1 + sendToCol]].Value2 = array;
-                headersCount += chunk.Count;
+                headersCount += datarows + 1;
             }
             if (columnFormatFn != null) {
                 for (var col = 0; col < allColumns.Count; col++) {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Lorsalia.Utilities.Generic;
 
-using Lorsalia.Utilities.Translation;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Globalization;
@@ -114,9 +113,8 @@ namespace Lorsalia.Utilities.Generic
                 return new Rectangle(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value),
                     int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value));
             }
-            // Enum.Parse is given ValueType, which fails for a Nullable enum because it is not
-            // itself an enum type.
-            if (x.IsEnum) { return Enum.Parse(ValueType, val); }
+            // A Nullable enum parses as its underlying enum type.
+            if (x.IsEnum) { return Enum.Parse(x, val); }
             throw new TranslationException(TranslatableMessage.Create<object>(UtilityException.CannotParseFeatureOfTypeThis, this));
         }
         public object Parse(Object val)

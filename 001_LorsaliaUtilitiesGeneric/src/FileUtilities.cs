@@ -89,7 +89,7 @@ namespace Lorsalia.Utilities.Generic
             return null;
         }
 
-        public static  bool DeleteFileIfPossible(string filename, bool throwExceptionIfNotDeletable)
+        public static  bool DeleteFileIfPossible(string filename, bool throwExceptionIfNotDeletable = false)
         {
             if (File.Exists(filename))
             {
@@ -479,7 +479,7 @@ namespace Lorsalia.Utilities.Generic
                     string specialDirVar;
                     // ProgramFiles emits both names, so SpecialDirsPathToFile can try each folder
                     // in turn.
-                    if (specialPath == @"programfilesx86" || specialFolder == Environment.SpecialFolder.ProgramFiles)
+                    if (specialFolder == Environment.SpecialFolder.ProgramFilesX86 || specialFolder == Environment.SpecialFolder.ProgramFiles)
                         specialDirVar = "ProgramFiles,ProgramFilesX86";
                     else
                         specialDirVar = specialFolder.ToString();

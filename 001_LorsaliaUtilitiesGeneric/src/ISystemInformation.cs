@@ -129,7 +129,7 @@ namespace Lorsalia.Utilities.Generic
         /// <summary>
         /// fullVersion chooses between the complete version number and a shortened form.
         /// </summary>
-        Version OsVersionNumber(bool fullVersion);
+        Version OsVersionNumber(bool fullVersion = false);
 
         XDocument ToXml();
 

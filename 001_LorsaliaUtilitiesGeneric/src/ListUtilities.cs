@@ -13,7 +13,7 @@ namespace Lorsalia.Utilities.Generic
         /// <summary>
         /// Joins the items with the separator, at most maxElts of them (see <see cref="StringUtilities.ConcatenateToString{T}"/>).
         /// </summary>
-        public static string ConcatenateToString<T>(this IEnumerable<T> valueList, string separatorString = ", ", int maxElts = int.MaxValue)
+        public static string ConcatenateToString<T>(this IEnumerable<T> valueList, string separatorString = "", int maxElts = int.MaxValue)
         {
             return StringUtilities.ConcatenateToString(valueList, separatorString, maxElts);
         }

@@ -108,12 +108,12 @@ namespace Lorsalia.Utilities.Generic
 
             // The connectProcesses keyword expands to a fixed list of names before splitting.
             procNames = Regex.Replace(procNames, @"connectProcesses",
-                "gs-cli,gs,RemoteAgentWebService,RemoteAgentService,RemoteAgentServiceNRA,CloudConnectBLService,ClientWebServiceWindowService,AdminWebService,LorsaliaSecureGateway|AccessServer|AccessServer64"
+                "gs-cli,gs,RemoteAgentWebService,RemoteAgentService,RemoteAgentServiceNRA,CloudConnectBLService,ClientWebServiceWindowService,AdminWebService,LorsaliaSecureGateway,AccessServer,AccessServer64"
                 , RegexOptions.IgnoreCase);
             var allProcs = procNames.CslSplit().Select(CanonicalizeProcessName).Distinct().ToList();
-            // Every host gets the same list instance, so appending to one host's list in
-            // FindProcesses also changes the others from the same spec.
-            return hosts.ToLower().CslSplit().Distinct().ToList().ToDictionary(h => h, h => allProcs);
+            // Every host gets its own copy, so appending to one host's list in FindProcesses
+            // leaves the others from the same spec alone.
+            return hosts.ToLower().CslSplit().Distinct().ToList().ToDictionary(h => h, h => allProcs.ToList());
         }
 
         public static List<ProcessInformation> FindProcesses(IEnumerable<string> processSpecList, bool useRegex = false, CancellationToken? token = null)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using System.Text.RegularExpressions;
-using Lorsalia.Runtime.Routing;
 using NCalc.Domain;
 using NCalc;
 using Newtonsoft.Json;
@@ -342,7 +341,7 @@ namespace Lorsalia.Utilities.Generic
                 return null;
             }
 
-            var e = new Expression(expr) { Parameters = variables };
+            var e = new Expression(expr) { Parameters = variables == null ? null : new Dictionary<string, object>(variables) };
             var res = e.Evaluate();
             DebuggingNoTranslate.AlwaysAssert(res is bool, "Expression {0} did not evaluate to a bool", expr);
             return (bool)res;

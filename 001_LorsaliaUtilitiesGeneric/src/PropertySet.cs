@@ -84,8 +84,8 @@ namespace Lorsalia.Utilities.Generic
             return to;
         }
         /// <summary>
-        /// Section names are joined with SECTION_SEPARATOR to build qualified names; an unnamed
-        /// section adds nothing. Example: "a" inside "net" gives "net$a".
+        /// Each property's qualified name is found by following the section names through the
+        /// definition, so sections without the name prefix add nothing to it.
         /// </summary>
         private void ProcessSection(XElement section, string qualifiedNamePrefix)
         {
@@ -101,7 +101,7 @@ namespace Lorsalia.Utilities.Generic
             foreach (var prop in section.Elements("Property"))
             {
                 string propName = prop.Attribute("name").Value;
-                string qualifiedPropName = string.IsNullOrEmpty(catName) ? propName : catName + PropertySection.SECTION_SEPARATOR + propName;
+                string qualifiedPropName = PropertySetExtensions.QualifiedPropertyName(m_Definition, prop);
                 // A missing computation attribute means literal; parsing ignores case.
                 PropertyComputation computation = (PropertyComputation)(Enum.Parse(typeof(PropertyComputation), XDocumentUtilities.AttributeValue(prop, "computation", "literal"), true));
                 if (computation == PropertyComputation.Inherit)

@@ -414,7 +414,7 @@ namespace Lorsalia.Utilities.Generic
         {
             foreach (PropertyDefinition pd in propertySet.Definition().PropertyDefinitions)
             {
-                pd.ValidationInfo.Validate(validationResult, propertySet, pd, variableListFn, flags: flags);
+                pd.ValidationInfo.Validate(validationResult, propertySet, pd, variableListFn, null, flags: flags);
             }
         }
 
@@ -502,7 +502,7 @@ namespace Lorsalia.Utilities.Generic
         {
             foreach (XElement propElem in doc.Descendants("Property"))
             {
-                string name = propElem.Attribute("name").Value;
+                string name = QualifiedPropertyName(propertySet.Definition(), propElem);
                 var computeBy = (PropertyComputation) Enum.Parse(typeof(PropertyComputation), XDocumentUtilities.AttributeValue(propElem, "computation", "literal"), ignoreCase: true);
                 if (computeBy == PropertyComputation.Inherit)
                 {
@@ -528,6 +528,21 @@ namespace Lorsalia.Utilities.Generic
                     propertySet.SetValue(name, propElem.Attribute("value").Value, computeBy);
                 }
             }
+        }
+
+        /// <summary>
+        /// ToXml writes unqualified names inside the section tree; following the section names through the
+        /// definition gives the qualified name. A name not found that way is taken as the full key.
+        /// </summary>
+        internal static string QualifiedPropertyName(PropertySetDefinition definition, XElement propElem)
+        {
+            string name = propElem.Attribute("name").Value;
+            PropertySection section = definition.RootSection;
+            foreach (XElement sectElem in propElem.Ancestors("Section").Reverse().Skip(1))
+            {
+                section = section?.Sections.FirstOrDefault(s => s.Name == XDocumentUtilities.AttributeValue(sectElem, "name", "").Trim());
+            }
+            return section?.Properties.FirstOrDefault(p => p.UnqualifiedName == name)?.QualifiedName ?? name;
         }
 
         public static PropertyDefinition Definition(this IPropertySet propertySet, string propertyName) =>
@@ -623,7 +638,7 @@ namespace Lorsalia.Utilities.Generic
         /// <summary>
         /// Entries in 'to' that are absent from 'from' are kept; matching keys are overwritten.
         /// </summary>
-        public static void ShallowCopy(IDictionary<string, PropertyValue> from, IDictionary<string, PropertyValue> to)
+        public static void ShallowCopy(this IDictionary<string, PropertyValue> from, IDictionary<string, PropertyValue> to)
         {
             foreach (var kvp in from)
             {

@@ -372,7 +372,7 @@ namespace Lorsalia.Utilities.Generic
 
         internal static ThreadLocal<EvaluationContext> CurrentEvaluationContext = new ThreadLocal<EvaluationContext>();
 
-        public static object Evaluate(IPropertySet propertySet, string expr, IDictionary<string, object> parameters)
+        public static object Evaluate(this IPropertySet propertySet, string expr, IDictionary<string, object> parameters)
         {
             // A nested call on the same thread, for example through GetValue, must use the same
             // property set, so the context that GetValue reads stays consistent.
@@ -386,7 +386,7 @@ namespace Lorsalia.Utilities.Generic
                 {
                     CurrentEvaluationContext.Value = new EvaluationContext() {m_PropertySet = propertySet, m_Variables = parameters };
                 }
-                var e = new NCalc.Expression(expr) { Parameters = parameters };
+                var e = new NCalc.Expression(expr) { Parameters = parameters == null ? null : new Dictionary<string, object>(parameters) };
                 e.EvaluateFunction += (name, args) =>
                 {
                     var udfn = sm_OurFunctions.FirstOrDefault(f => f.Name == name);
@@ -410,7 +410,7 @@ namespace Lorsalia.Utilities.Generic
             }
         }
 
-        public static TranslatableMessage CheckSyntax(IPropertySet propertySet, string expr, CheckSyntaxMode mode, IDictionary<string, object> parameters)
+        public static TranslatableMessage CheckSyntax(this IPropertySet propertySet, string expr, CheckSyntaxMode mode, IDictionary<string, object> parameters)
         {
             NCalc.Domain.LogicalExpression e;
             try

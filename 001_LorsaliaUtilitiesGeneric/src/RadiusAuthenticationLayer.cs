@@ -96,8 +96,8 @@ namespace Lorsalia.Utilities.Generic
             // layer for one server cannot be decoded by a layer configured for another.
             EncDecKey = hostname + "\n" + "\x01" + "\n" + sharedSecret;
 
-            Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.MissingHostname, !StringUtilities.IsNullOrWhiteSpace(hostname));
-			Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.MissingSharedSecret, !StringUtilities.IsNullOrWhiteSpace(sharedSecret));
+            Debugging.AlwaysAssert(UtilityError.MissingHostname, !StringUtilities.IsNullOrWhiteSpace(hostname));
+			Debugging.AlwaysAssert(UtilityError.MissingSharedSecret, !StringUtilities.IsNullOrWhiteSpace(sharedSecret));
 
             // The timeout is given in seconds here and converted to milliseconds for the client,
             // e.g. 6 becomes 6000.
@@ -128,7 +128,7 @@ namespace Lorsalia.Utilities.Generic
 		/// </summary>
 		public static void ParseKey(string key, out string user, out string password, out RadiusAttribute state, string encdec_key)
 		{
-			Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.EmptyKey, !StringUtilities.IsNullOrWhiteSpace(key));			
+			Debugging.AlwaysAssert(UtilityError.EmptyKey, !StringUtilities.IsNullOrWhiteSpace(key));			
 			key = StringUtilities.Depass(key, encdec_key, use_hashing, use_prefix);
 
             string[] arr = key.Split(keySeperator);
@@ -137,8 +137,8 @@ namespace Lorsalia.Utilities.Generic
 			string stateValue = (StringUtilities.IsNullOrWhiteSpace(arr[2])) ? null : arr[2];
 			state = (StringUtilities.IsNullOrWhiteSpace(stateValue)) ? null : RadiusAttribute.NewStateAttribute(stateValue);
             
-			Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.MissingUsername, !StringUtilities.IsNullOrWhiteSpace(user));
-			Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.MissingPassword, password != null);
+			Debugging.AlwaysAssert(UtilityError.MissingUsername, !StringUtilities.IsNullOrWhiteSpace(user));
+			Debugging.AlwaysAssert(UtilityError.MissingPassword, password != null);
         }
 
         /// <summary>
@@ -148,9 +148,9 @@ namespace Lorsalia.Utilities.Generic
         /// </summary>
         public AuthenticationResult Authenticate(string user, string passwordOrPasscode, string clientIp, string stateKey, bool skipAuthentication)
 		{
-			Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.MissingUsername, !StringUtilities.IsNullOrWhiteSpace(user));
+			Debugging.AlwaysAssert(UtilityError.MissingUsername, !StringUtilities.IsNullOrWhiteSpace(user));
 			if (!skipAuthentication)
-				Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.MissingPasswordOrPasscode, passwordOrPasscode != null);
+				Debugging.AlwaysAssert(UtilityError.MissingPasswordOrPasscode, passwordOrPasscode != null);
 
             AuthenticationResult result = null;
 
@@ -228,7 +228,7 @@ namespace Lorsalia.Utilities.Generic
 			if (stateKey != null)
             {
                 ParseKey(stateKey, out user1, out password, out state, EncDecKey);
-				Lorsalia.Utilities.Debugging.AlwaysAssert(Lorsalia.Utilities.UtilityError.UserNameDoesNotMatch, user == user1);
+				Debugging.AlwaysAssert(UtilityError.UserNameDoesNotMatch, user == user1);
             }
 
             // Combines the stored first secret with the current input; e.g. PasswordAndPasscode

@@ -32,17 +32,16 @@ namespace Lorsalia.Utilities.Generic
 
         public static XElement ToXElement(object obj)
         {
-            var doc = new XDocument();
-            using (var writer = doc.CreateWriter())
-            {
-                new XmlSerializer(obj.GetType()).Serialize(writer, obj);
-            }
-            return doc.Root;
+            // Written as text first: an XDocument's own writer cannot take byte[] (base64) members.
+            var text = new StringWriter();
+            new XmlSerializer(obj.GetType()).Serialize(text, obj);
+            return XElement.Parse(text.ToString());
         }
 
         public static T FromXElement<T>(XElement element)
         {
-            using (var reader = element.CreateReader())
+            // Read from text for the same reason: an XElement's own reader cannot give base64 content.
+            using (var reader = new StringReader(element.ToString()))
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
             }

@@ -132,7 +132,7 @@ namespace Lorsalia.Utilities.Generic
                 }
                 else
                 {
-                    var joinResult = thread.Join(waitTime - stopwatch2.Elapsed);
+                    var joinResult = thread.Join(waitTime > stopwatch2.Elapsed ? waitTime - stopwatch2.Elapsed : TimeSpan.Zero);
                     if (!joinResult)
                     {
                         // Once the budget is exceeded, every thread still alive is aborted. Where

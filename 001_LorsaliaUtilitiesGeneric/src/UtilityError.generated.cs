@@ -42,7 +42,7 @@ namespace Lorsalia.Utilities.Generic
         public static LogMessageDescriptor<object> DoesNotSupportLiteral = new LogMessageDescriptor<object>("UtilityError.DoesNotSupportLiteral");
         public static LogMessageDescriptor<object, object> DuplicateEntriesForAt = new LogMessageDescriptor<object, object>("UtilityError.DuplicateEntriesForAt");
         public static LogMessageDescriptorNoArgs EmptyKey = new LogMessageDescriptorNoArgs("UtilityError.EmptyKey");
-        public static LogMessageDescriptor<object, object, object> ExpectParameterToBeADictionary = new LogMessageDescriptor<object, object, object>("UtilityError.ExpectParameterToBeADictionary");
+        public static LogMessageDescriptor<object, object> ExpectParameterToBeADictionary = new LogMessageDescriptor<object, object>("UtilityError.ExpectParameterToBeADictionary");
         public static LogMessageDescriptor<object, object> ExpectParameterToBeAStringList = new LogMessageDescriptor<object, object>("UtilityError.ExpectParameterToBeAStringList");
         public static LogMessageDescriptor<object, object> ExpectParameterToBeAStringLiteral = new LogMessageDescriptor<object, object>("UtilityError.ExpectParameterToBeAStringLiteral");
         public static LogMessageDescriptor<object, object> ExpectTypeOfToBeButHaveNULL = new LogMessageDescriptor<object, object>("UtilityError.ExpectTypeOfToBeButHaveNULL");

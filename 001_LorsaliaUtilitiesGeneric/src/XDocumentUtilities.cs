@@ -73,10 +73,10 @@ namespace Lorsalia.Utilities.Generic
             return value == null ? defaultValue : ParseXmlBool(value);
         }
 
-        public static int? XPathValueInt(this XElement elt, string xpath, int? defaultValue)
+        public static int XPathValueInt(this XElement elt, string xpath, int? defaultValue)
         {
             var value = XPathValue(elt, xpath);
-            return value == null ? defaultValue : int.Parse(value);
+            return value == null ? defaultValue.Value : int.Parse(value);
         }
     }
 }

@@ -1,0 +1,7 @@
+using System;
+
+namespace Lorsalia.Utilities.Generic
+{
+    public delegate SimulationErrorContinuationMode ErrorContinuationFunction(ISimulationEvent simEvent, Exception ex);
+    public delegate void StatusMessageHandlerFunction(string message);
+}
