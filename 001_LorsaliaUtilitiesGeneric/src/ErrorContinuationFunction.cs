@@ -3,5 +3,4 @@ using System;
 namespace Lorsalia.Utilities.Generic
 {
     public delegate SimulationErrorContinuationMode ErrorContinuationFunction(ISimulationEvent simEvent, Exception ex);
-    public delegate void StatusMessageHandlerFunction(string message);
 }

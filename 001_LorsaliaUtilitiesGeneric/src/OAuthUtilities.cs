@@ -41,7 +41,7 @@ namespace Lorsalia.Utilities.Generic
 			// Throws FormatException if the text is not valid base64, and JObject.Parse throws if
 			// the payload is not a JSON object.
 			byte[] data = Convert.FromBase64String(s);
-			string decodedString = Encoding.ASCII.GetString(data);
+			string decodedString = Encoding.UTF8.GetString(data);
 			JObject accessTokenObj = JObject.Parse(decodedString);
 			JToken value = accessTokenObj[name];
 			// A missing name returns null rather than throwing, so callers must handle null.

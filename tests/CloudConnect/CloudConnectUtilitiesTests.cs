@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Xml.Linq;
+using Lorsalia.CloudConnect.Utilities;
+using Lorsalia.MegaConnect.Runtime.XapApi;
+using Lorsalia.Utilities.Generic;
+using Xunit;
+
+namespace Tests.CloudConnect
+{
+    public class DbConfigurationTests
+    {
+        private readonly string m_File = Path.Combine(Path.GetTempPath(), "cc-" + Guid.NewGuid().ToString("N"), "DbConnection.xml");
+
+        [Fact]
+        public void SavedAndLoadedWithThePasswordEncrypted()
+        {
+            var cfg = new DbConfiguration(@"tcp:127.0.0.1\SQLEXPRESS", "ConnectionBroker", "sa", "s3cret!", timeout: 60);
+            cfg.Save(m_File);
+            var text = File.ReadAllText(m_File);
+            Assert.DoesNotContain("s3cret!", text);
+            Assert.Contains("<EncryptedPassword>" + cfg.GetEncryptedPassword() + "</EncryptedPassword>", text);
+            Assert.True(DbConfiguration.Load(m_File).DeepCompare(cfg));
+        }
+
+        [Fact]
+        public void LoadingAPlainPasswordRewritesTheFileEncrypted()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(m_File));
+            File.WriteAllText(m_File, "<DatabaseConfiguration><Server>s</Server><Database>d</Database><User>u</User>"
+                + "<Password>pw</Password><Timeout>30</Timeout></DatabaseConfiguration>");
+            var loaded = DbConfiguration.Load(m_File);
+            Assert.DoesNotContain("<Password>", File.ReadAllText(m_File));
+            Assert.Equal(new DbConfiguration("s", "d", "u", "pw", timeout: 30).GetEncryptedPassword(), loaded.GetEncryptedPassword());
+        }
+
+        [Fact]
+        public void ADatabaseUserNeedsAPassword()
+        {
+            Assert.ThrowsAny<Exception>(() => new DbConfiguration("s", "d", "u"));
+        }
+
+        [Fact]
+        public void SessionFactoryIsBuiltFromHibernateCfgWithTheMappingAssembly()
+        {
+            var cfg = new DbConfiguration("127.0.0.1", "ConnectionBroker", assembly: typeof(DbConfiguration).Assembly);
+            using (var factory = cfg.CreateFactory())
+            {
+                Assert.NotNull(factory);
+            }
+        }
+    }
+
+    // No test makes a licence: each one here is refused.
+    public class LicenseManagerTests
+    {
+        private static readonly Type s_LicenseManager = typeof(DbConfiguration).Assembly.GetType("Lorsalia.CloudConnect.Utilities.LicenseManager");
+        private static readonly byte[] s_Salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
+
+        private static XDocument SiteInfo()
+        {
+            return new SiteLicenseInfo { ActiveDirectoryName = "corp", GridName = "grid1", SiteKey = "site-key", CreationDate = DateTime.UtcNow }.ToXml();
+        }
+
+        [Fact]
+        public void ALicenceWithAWrongSignatureIsRefused()
+        {
+            var blob = new XDocument(new XElement("License",
+                new XElement("Restriction",
+                    new XElement("ProductName", "LorsaliaConnect"), new XElement("LicenseType", "Issued"),
+                    new XElement("GridName", "grid1"), new XElement("ActiveDirectoryName", "corp"),
+                    new XElement("ExpirationDate", DateTime.UtcNow.AddDays(30).ToUtcString()), new XElement("NumberOfSessions", 10)),
+                new XElement("Signature", Convert.ToBase64String(new byte[48])))).ToString();
+            var state = (LicenseOperationState)s_LicenseManager.GetMethod("Validate").Invoke(null, new object[] { blob, SiteInfo(), s_Salt, false });
+            Assert.Equal(LicenseStatus.LicenseCorrupted, state.Status);
+        }
+
+        [Fact]
+        public void AMissingLicenceIsRefused()
+        {
+            var state = (LicenseOperationState)s_LicenseManager.GetMethod("InternalGetLicenseState", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { SiteLicenseInfo.FromXml(SiteInfo()), null, new Dictionary<LicenseType, byte[]>(), false });
+            Assert.Equal(LicenseStatus.LicenseUnlicensed, state.Status);
+            var unreadable = (LicenseOperationState)s_LicenseManager.GetMethod("Validate").Invoke(null, new object[] { "", SiteInfo(), s_Salt, false });
+            Assert.Equal(LicenseStatus.LicenseCorrupted, unreadable.Status);
+        }
+    }
+
+    public class DeploymentUtilitiesTests
+    {
+        [Fact]
+        public void DeploymentIsFeasibleWhenTheContainersSuffice()
+        {
+            // 2 partitions x (1 backup + 1) = 4 containers on 2 machines x 2; the mirror needs a fifth
+            Assert.True(DeploymentUtilities.DeploymentIsFeasible(2, 2, 1, 2, 0, false));
+            Assert.False(DeploymentUtilities.DeploymentIsFeasible(2, 2, 1, 2, 0, true));
+        }
+
+        [Fact]
+        public void OneInstancePerMachineNeedsAMachinePerCopy()
+        {
+            var e = Assert.Throws<ApplicationExceptionNoStack>(() => DeploymentUtilities.AssertDeploymentIsFeasible(1, 1, 2, 8, 1, false));
+            Assert.Equal("CloudConnectUtilitiesException.MachinesAreRequired", e.TranslatableMessage.LogMessageDescriptorName);
+        }
+    }
+}
