@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Xml.Linq;
 using Lorsalia.CloudConnect.Utilities;
 using Lorsalia.MegaConnect.Runtime.XapApi;
 using Lorsalia.Utilities.Generic;
+using NHibernate;
 using Xunit;
 
 namespace Tests.CloudConnect
@@ -50,6 +54,37 @@ namespace Tests.CloudConnect
             {
                 Assert.NotNull(factory);
             }
+        }
+    }
+
+    public class NHibernateUtilsTests
+    {
+        // A session that records the SQL it is given (there is no SQL Server here).
+        private class RecordingSession : RealProxy
+        {
+            private readonly List<string> m_Sql;
+            public RecordingSession(Type type, List<string> sql) : base(type) { m_Sql = sql; }
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = 0;
+                if (call.MethodName == "CreateSQLQuery")
+                {
+                    m_Sql.Add((string)call.Args[0]);
+                    result = new RecordingSession(typeof(ISQLQuery), m_Sql).GetTransparentProxy();
+                }
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void ScriptIsRunInBatchesSplitOnGoLines()
+        {
+            var script = Path.GetTempFileName();
+            File.WriteAllText(script, "create table T(x int)\r\ngo\r\n  GO \r\ninsert into T values(1)\r\nGo\r\n");
+            var sql = new List<string>();
+            ((IStatelessSession)new RecordingSession(typeof(IStatelessSession), sql).GetTransparentProxy()).ExecuteScript(script);
+            Assert.Equal(new[] { "create table T(x int)", "insert into T values(1)" }, sql.Select(x => x.Trim()));
         }
     }
 

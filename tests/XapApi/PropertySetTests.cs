@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Lorsalia.MegaConnect.Runtime.XapApi;
+using Lorsalia.Utilities.Generic;
+using Xunit;
+
+namespace Tests.XapApi
+{
+    public class PropertySetTests
+    {
+        [Fact]
+        public void EverySetLoadsItsShippedDefinitionWithEveryKeyItDeclares()
+        {
+            var sets = typeof(SpacePropertySet).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SpacePropertySet)) && !t.IsAbstract).ToList();
+            Assert.Equal(21, sets.Count);
+            foreach (var set in sets)
+            {
+                // TenantProperties holds an ActiveDirectoryList, whose ActiveDirectoryInfo has a field of an
+                // AccountManagement type: Mono has no such assembly, so the type does not load there.
+                if (set == typeof(TenantProperties) && Type.GetType("Mono.Runtime") != null)
+                {
+                    Assert.Throws<TypeInitializationException>(() => TenantProperties.PropertySetDefinition);
+                    continue;
+                }
+                var definition = (PropertySetDefinition)set.GetFields(BindingFlags.Static | BindingFlags.NonPublic)
+                    .Single(f => f.FieldType == typeof(PropertySetDefinition)).GetValue(null);
+                var keyHolder = set == typeof(CloudConnectBLServiceConfigurationProperties) ? typeof(CloudConnectBLConfigurationProperties) : set;
+                foreach (var key in keyHolder.GetFields(BindingFlags.Static | BindingFlags.Public).Where(f => typeof(PropertySetKey).IsAssignableFrom(f.FieldType)))
+                {
+                    var def = definition[(PropertySetKey)key.GetValue(null)];
+                    Assert.Equal(key.FieldType.GetGenericArguments()[0], def.DataType);
+                }
+            }
+        }
+
+        [Fact]
+        public void ValuesSetOnASetAreExportedAndImportedBack()
+        {
+            var radius = new RadiusConfigurationProperties(SystemLevelPropertySetNames.RadiusProperties, true, PropertySetContainerType.System, "sys");
+            radius.SetValue(RadiusConfigurationProperties.RadiusPort, 1812);
+            radius.SetValue(RadiusConfigurationProperties.RadiusHostname, "127.0.0.1");
+            radius.SetValue(RadiusConfigurationProperties.RadiusAuthMethod, RadiusAuthenticationLayer.AuthMethod.PasscodeAndPassword);
+            var xml = radius.ToXml1();
+
+            var back = new RadiusConfigurationProperties(SystemLevelPropertySetNames.RadiusProperties, true, PropertySetContainerType.System, "sys");
+            back.ImportXml1(xml.Root);
+            Assert.Equal(1812, back.GetValue(RadiusConfigurationProperties.RadiusPort));
+            Assert.Equal("127.0.0.1", back.GetValue(RadiusConfigurationProperties.RadiusHostname));
+            Assert.Equal(RadiusAuthenticationLayer.AuthMethod.PasscodeAndPassword, back.GetValue(RadiusConfigurationProperties.RadiusAuthMethod));
+            Assert.False(back.GetValue(RadiusConfigurationProperties.UseRadius));   // the type's default
+        }
+
+        [Fact]
+        public void CustomTypedValuesSurviveTheExport()
+        {
+            var system = new SystemConfigurationProperties(SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
+            var filter = new CcLogFilter(PriorityLevel.Error);
+            filter.AddFilter(PriorityLevel.Verbose, LogModuleNames.EndUserLogModule);
+            system.SetValue(SystemConfigurationProperties.LoggingConfiguration, filter);
+            var back = new SystemConfigurationProperties(SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
+            back.ImportXml1(system.ToXml1().Root);
+            var read = back.GetValue(SystemConfigurationProperties.LoggingConfiguration);
+            Assert.True(read.IsLogEventLogged(PriorityLevel.Verbose, LogModuleNames.EndUserLogModule));
+            Assert.False(read.IsLogEventLogged(PriorityLevel.Warning, "other"));
+        }
+
+        [Fact]
+        public void AKeyTheDefinitionDoesNotAllowAsFormulaIsRefused()
+        {
+            var radius = new RadiusConfigurationProperties(SystemLevelPropertySetNames.RadiusProperties, true, PropertySetContainerType.System, "sys");
+            Assert.ThrowsAny<Exception>(() => radius.SetValueFormula(RadiusConfigurationProperties.RadiusHostname, "'a' + 'b'"));
+        }
+    }
+}
