@@ -22,6 +22,7 @@ namespace GigaSpaces.Core
     PartialUpdate = 8,
     WRITE_ONLY = WriteOnly,
     UPDATE_ONLY = UpdateOnly,
+    UPDATE_OR_WRITE = UpdateOrWrite,
     PARTIAL_UPDATE = PartialUpdate,
   }
 

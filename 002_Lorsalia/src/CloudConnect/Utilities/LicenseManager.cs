@@ -67,7 +67,7 @@ namespace Lorsalia.CloudConnect.Utilities
             }
             catch
             {
-                rv.Status = LicenseStatus.InvalidSignature;
+                rv.Status = LicenseStatus.LicenseCorrupted;
                 return rv;
             }
             if (useLiveDomain)
@@ -86,7 +86,7 @@ namespace Lorsalia.CloudConnect.Utilities
                 }
                 catch
                 {
-                    rv.Status = LicenseStatus.DomainNetBiosNameIsWrong;
+                    rv.Status = LicenseStatus.LicenseCannotBeVerified;
                     return rv;
                 }
             }
@@ -98,7 +98,7 @@ namespace Lorsalia.CloudConnect.Utilities
             var sig = CreateSignature(saltData[rv.License.LicenseType], rawLicense, siteKey);
             if (string.IsNullOrEmpty(sig) || signature != sig)
             {
-                rv.Status = LicenseStatus.InvalidSignature;
+                rv.Status = LicenseStatus.LicenseCorrupted;
                 return rv;
             }
 
@@ -106,7 +106,7 @@ namespace Lorsalia.CloudConnect.Utilities
 
             if (!siteInfo.GridName.EqualsInvariantIgnoreCase(rv.License.XAPDataGridName))
             {
-                rv.Status = LicenseStatus.MegaConnectDataGridNameIsWrong;
+                rv.Status = LicenseStatus.LicenseInvalidGridName;
                 return rv;
             }
 
@@ -114,13 +114,13 @@ namespace Lorsalia.CloudConnect.Utilities
             {
                 if (licenseInDays > TimeSpan.FromDays(MAX_NUMBER_OF_DAYS_FOR_DEMO_LICENSE))
                 {
-                    rv.Status = LicenseStatus.ExpirationDateExceedMaxRange;
+                    rv.Status = LicenseStatus.LicenseInvalidDemoExpired;
                     return rv;
                 }
 
                 if (rv.License.NumberOfSessionsAllowed > MAX_NUMBER_OF_SESSION_FOR_DEMO_LICENSE)
                 {
-                    rv.Status = LicenseStatus.NumberOfSessionsExceedMaximum;
+                    rv.Status = LicenseStatus.LicenseInvalidDemoMaxSessions;
                     return rv;
                 }
 
@@ -128,23 +128,23 @@ namespace Lorsalia.CloudConnect.Utilities
 
             if (rv.License.LicenseType == LicenseType.Test && licenseInDays > TimeSpan.FromDays(MAX_NUMBER_OF_DAYS_FOR_TEST_LICENSE))
             {
-                rv.Status = LicenseStatus.ExpirationDateOfTestIsTooFar;
+                rv.Status = LicenseStatus.LicenseInvalidTestExpiration;
                 return rv;
             }
 
             if (licenseInDays < TimeSpan.Zero)
             {
-                rv.Status = LicenseStatus.Expired;
+                rv.Status = LicenseStatus.LicenseExpired;
                 return rv;
             }
 
             if (siteInfo.ProductName != rv.License.ProductName)
             {
-                rv.Status = LicenseStatus.ProductNameMismatch;
+                rv.Status = LicenseStatus.LicenseInvalidProduct;
                 return rv;
             }
 
-            rv.Status = LicenseStatus.Ok;
+            rv.Status = LicenseStatus.LicenseValid;
             return rv;
         }
 
@@ -160,7 +160,7 @@ namespace Lorsalia.CloudConnect.Utilities
                 }
                 catch
                 {
-                    rv.Status = LicenseStatus.InvalidSignature;
+                    rv.Status = LicenseStatus.LicenseCorrupted;
                     return rv;
                 }
             }

@@ -347,7 +347,7 @@ namespace Lorsalia.CloudConnect.Utilities
       // The index name is taken from the definition, so the existence check matches what the
       // statement creates. A CLUSTERED keyword is allowed before INDEX.
       var m = System.Text.RegularExpressions.Regex.Match( newIndexDefinition, @"create\s+(clustered\s+)?index\s+(\S+)\s+on\s+([^(]+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase );
-      DebuggingNoTranslate.AlwaysAssert( m.Success, "Cannot parse index and table from ", newIndexDefinition );
+      DebuggingNoTranslate.AlwaysAssert( m.Success, "Cannot parse index and table from {0}", newIndexDefinition );
 
       var indexName = m.Groups[2].Value;
 
@@ -362,7 +362,7 @@ namespace Lorsalia.CloudConnect.Utilities
     public static void ReplaceIndex( this IStatelessSession session, string newIndexDefinition )
     {
       var m = System.Text.RegularExpressions.Regex.Match( newIndexDefinition, @"create\s+index\s+(\S+)\s+on\s+([^(]+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase );
-      DebuggingNoTranslate.AlwaysAssert( m.Success, "Cannot parse index and table from ", newIndexDefinition );
+      DebuggingNoTranslate.AlwaysAssert( m.Success, "Cannot parse index and table from {0}", newIndexDefinition );
 
       // The table group stops at the first "(", so trailing spaces before the column list are
       // trimmed off.

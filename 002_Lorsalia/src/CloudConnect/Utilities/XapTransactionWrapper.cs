@@ -16,7 +16,6 @@ namespace Lorsalia.CloudConnect.Utilities
 		private static ITransactionManager sm_TransactionManager;
 		static XapTransactionWrapper()
 		{
-			// Seconds-named, yet passed straight as the take timeout value.
 			DefaultTimeoutSec = 10;
 		}
 		public static long DefaultTimeoutSec {get; set;}
@@ -71,7 +70,7 @@ namespace Lorsalia.CloudConnect.Utilities
 		public T TakeById<T>(ISpaceProxy proxy, Object id, long? timeout = null, bool exceptionIfLocked = true) where T : class
 		{
 			// Null timeout falls back to the shared default; exceptionIfLocked is not used.
-			return proxy.TakeById<T>(new IdQuery<T>(id), m_Transaction, timeout ?? XapTransactionWrapper.DefaultTimeoutSec);
+			return proxy.TakeById<T>(new IdQuery<T>(id), m_Transaction, timeout ?? (XapTransactionWrapper.DefaultTimeoutSec * 1000));
 		}
 
 
@@ -79,13 +78,13 @@ namespace Lorsalia.CloudConnect.Utilities
 		public ILeaseContext<T> Update<T>(ISpaceProxy space, T obj, long leaseTime)
 		{
 			// Zero is the operation timeout; UpdateOrWrite inserts when no matching entry exists.
-			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.UpdateOrWrite);
+			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.UPDATE_OR_WRITE);
 		}
 
 		public ILeaseContext<T> PartialUpdate<T>(ISpaceProxy space, T obj, long leaseTime)
 		{
 			// PartialUpdate writes only the non-null fields of obj.
-			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.PartialUpdate);
+			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.PARTIAL_UPDATE);
 		}
 		#region destructor + dispose
 		~XapTransactionWrapper()

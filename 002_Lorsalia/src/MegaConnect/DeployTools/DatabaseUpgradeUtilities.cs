@@ -2,12 +2,8 @@ using System;
 using System.Linq;
 using NHibernate;
 using NHibernate.SqlCommand;
-using Lorsalia.CloudConnect.ActiveDirectory;
 using Lorsalia.Utilities;
-using Lorsalia.CloudConnect.Utilities.Configuration;
-using Lorsalia.CloudConnect.Licensing.MegaSys.Management;
 using System.Security.Cryptography;
-using Lorsalia.CloudConnect.GridUtilities;
 using Lorsalia.CloudConnect.Utilities;
 
 namespace Lorsalia.MegaConnect.DeployTools
