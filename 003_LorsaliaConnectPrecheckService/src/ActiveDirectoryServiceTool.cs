@@ -73,7 +73,7 @@ namespace Lorsalia.Connect.PrecheckService
                 try
                 {
                     windowsService.OnStart(args);
-                    windowsService.m_Worker.Join();
+                    windowsService.m_Worker?.Join();
                 }
                 catch (System.Exception e)
                 {

@@ -460,7 +460,7 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
             {
                 string hostName;
                 System.Net.IPAddress hostAddress;
-                Boolean found = NetworkUtilities.HostIdentifyingInfo("localhost", out hostName, out hostAddress);
+                Boolean found = NetworkUtilities.HostIdentifyingInfo("localhost", out hostName, out hostAddress, null);
                 AddItem(td, "HostName", hostName);
                 AddItem(td, "IP", hostAddress.ToString());
                 AddItem(td, "HostIdentifyingInfoFound", found);
