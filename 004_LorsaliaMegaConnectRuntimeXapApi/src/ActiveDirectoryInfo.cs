@@ -193,7 +193,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         {
             get
             {
-                return new SourceInfo(this.GetType().Name, DomainName);
+                return new SourceInfo(this.GetType().Name, DomainName, null);
             }
         }
 
@@ -213,10 +213,10 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
             }
             Action<ProblemMessageErrorType, String, Object> addErrorMessageValidationResult = (tp, fmt, arg) =>
                 vr.Add(ValidationFlags.None, tp,
-                    TranslatableMessage.Create(ValidationMessageDescriptors.ActiveDirectoryTestResult, String.Format(fmt, arg)));
+                    TranslatableMessage.Create(ValidationMessageDescriptors.ActiveDirectoryTestResult, String.Format(fmt, arg)), null);
 
             // An empty message line separates the domain test output from the suffix report.
-            addErrorMessageValidationResult(ProblemMessageErrorType.Message, "", null);
+            addErrorMessageValidationResult(ProblemMessageErrorType.Info, "", null);
             //Gather the names of the entities defining the UPN suffices.
             //this will help us detect users authenticating with the same package
             //from different domain if their domain's UPN suffices are overlapping
@@ -241,7 +241,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                             }
                             allSuffixes[s].Add(ent.DomainName);
                         }
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message,
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info,
                             String.Format("UPN Suffix(es) for {0}: @{1}",
                             ent.DomainName, suffixes.OrderBy(s => s).ConcatenateToString(", @", Int32.MaxValue)), null);
                     }
@@ -277,22 +277,22 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
             ValidationResult vr = new ValidationResult();
             Action<ProblemMessageErrorType, String, Object> addErrorMessageValidationResult = (tp, fmt, arg) =>
                 vr.Add(ValidationFlags.None, tp,
-                    TranslatableMessage.Create(ValidationMessageDescriptors.ActiveDirectoryTestResult, String.Format(fmt, arg)));
+                    TranslatableMessage.Create(ValidationMessageDescriptors.ActiveDirectoryTestResult, String.Format(fmt, arg)), ent.SourceInfo);
             try
             {
                 // The assertion fails only when a test user is given and the stored password is
                 // encrypted; with no user, only domain information is read.
                 DebuggingNoTranslate.AlwaysAssertNoStack(String.IsNullOrEmpty(user) || !ent.PasswordIsEncrypted, "Encrypted password not supported");
                 var fullDomainInfo = FullDomainInfo.GetFullDomainInfo(ent.DomainName, ent.User, ent.Password, true, null);
-                addErrorMessageValidationResult(ProblemMessageErrorType.Message,
+                addErrorMessageValidationResult(ProblemMessageErrorType.Info,
                     "Domain Information for {0}", fullDomainInfo.DnsName);
-                addErrorMessageValidationResult(ProblemMessageErrorType.Message,
+                addErrorMessageValidationResult(ProblemMessageErrorType.Info,
                     "MinPasswordLength = {0}", fullDomainInfo.MinPasswordLength);
-                addErrorMessageValidationResult(ProblemMessageErrorType.Message,
+                addErrorMessageValidationResult(ProblemMessageErrorType.Info,
                     "MaxPasswordAgeDays = {0}", fullDomainInfo.MaxPasswordAgeDays);
-                addErrorMessageValidationResult(ProblemMessageErrorType.Message,
+                addErrorMessageValidationResult(ProblemMessageErrorType.Info,
                     "LockoutThreshold = {0}", fullDomainInfo.LockoutThreshold);
-                addErrorMessageValidationResult(ProblemMessageErrorType.Message,
+                addErrorMessageValidationResult(ProblemMessageErrorType.Info,
                     "UpnSuffixes = {0}", fullDomainInfo.UpnSuffixes.OrderBy(c => c).CslString());
                 // Domain information may carry an exception instead of throwing; the counts above
                 // are still printed before it is reported as an error.
@@ -322,7 +322,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                     addErrorMessageValidationResult(ProblemMessageErrorType.Warning, "No test user provided.", null);
                     return vr;
                 }
-                addErrorMessageValidationResult(ProblemMessageErrorType.Message, "", null);
+                addErrorMessageValidationResult(ProblemMessageErrorType.Info, "", null);
                 if (!String.IsNullOrEmpty(ent.User) && ActiveDirectoryHelper.GetUserName(user).EqualsInvariantIgnoreCase(ent.User))
                 {
                     addErrorMessageValidationResult(ProblemMessageErrorType.Warning, "You should use different users for the " +
@@ -339,28 +339,28 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                             addErrorMessageValidationResult(ProblemMessageErrorType.Error, "Unable to find information about {0}", user);
                             return vr;
                         }
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Information about {0}", user);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "GetStdLoginName: {0}", pp.GetStdLoginName());
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "PrincipalName: {0}", pp.UserPrincipalName);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "SamAccountName: {0}", pp.SamAccountName);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Name: {0}", pp.Name);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "AccountExpirationDate: {0}", pp.AccountExpirationDate);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "CannotChangePassword {0}", pp.UserCannotChangePassword);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Last password set: {0}", pp.LastPasswordSet);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Enabled: {0}", pp.Enabled);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Is Locked out: {0}", pp.IsAccountLockedOut());
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Account Lockout Time: {0}", pp.AccountLockoutTime);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Bad Logon Count: {0}", pp.BadLogonCount);
-                        addErrorMessageValidationResult(ProblemMessageErrorType.Message, "", null);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Information about {0}", user);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "GetStdLoginName: {0}", pp.GetStdLoginName());
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "PrincipalName: {0}", pp.UserPrincipalName);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "SamAccountName: {0}", pp.SamAccountName);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Name: {0}", pp.Name);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "AccountExpirationDate: {0}", pp.AccountExpirationDate);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "CannotChangePassword {0}", pp.UserCannotChangePassword);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Last password set: {0}", pp.LastPasswordSet);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Enabled: {0}", pp.Enabled);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Is Locked out: {0}", pp.IsAccountLockedOut());
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Account Lockout Time: {0}", pp.AccountLockoutTime);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Bad Logon Count: {0}", pp.BadLogonCount);
+                        addErrorMessageValidationResult(ProblemMessageErrorType.Info, "", null);
                         using (var tw = new StringWriter())
                         {
                             // The debug output is captured only for the next call, which uses a
                             // fixed dummy password, so the pre-authentication trace never includes
                             // the real password.
                             adSet.DebugStream = tw;
-                            addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Pre-authentication analysis for {0}", user);
+                            addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Pre-authentication analysis for {0}", user);
                             adHelper.AuthenticateUserAndGetGroups(user, ActiveDirectorySet.DUMMY_PASSWORD_FOR_AUTHENTICATION_TESTING);
-                            addErrorMessageValidationResult(ProblemMessageErrorType.Message, "{0}", tw.ToString().Trim());
+                            addErrorMessageValidationResult(ProblemMessageErrorType.Info, "{0}", tw.ToString().Trim());
                             // Not reached if the dummy sign-in throws; the outer catch then
                             // records the error.
                             adSet.DebugStream = null;
@@ -369,16 +369,16 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                         // details already collected.
                         try
                         {
-                            addErrorMessageValidationResult(ProblemMessageErrorType.Message, "", null);
+                            addErrorMessageValidationResult(ProblemMessageErrorType.Info, "", null);
                             var groups = adHelper.AuthenticateUserAndGetGroups(user, password);
-                            addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Authentication succeeded", null);
+                            addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Authentication succeeded", null);
                             if (groups == null)
                             {
                                 addErrorMessageValidationResult(ProblemMessageErrorType.Warning, "Authentication succeeded but did not return any groups", null);
                             }
                             else
                             {
-                                addErrorMessageValidationResult(ProblemMessageErrorType.Message, "Member of: {0}",
+                                addErrorMessageValidationResult(ProblemMessageErrorType.Info, "Member of: {0}",
                                     groups.Select(g => g.Name).OrderBy(g => g).CslString().WordWrap(80, 4));
                             }
                         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 
-using VdiInterface;
 
 using Lorsalia.Utilities.Generic;
 using Lorsalia.CloudConnect.Utilities;

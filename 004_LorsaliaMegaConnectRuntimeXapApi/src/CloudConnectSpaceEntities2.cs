@@ -171,7 +171,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 				{
 					return null;
 				}
-				return Authentication.TenantId;
+				return Authentication.TenantName;
 			}
 		}
 

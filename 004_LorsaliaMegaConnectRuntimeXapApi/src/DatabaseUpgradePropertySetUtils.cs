@@ -51,7 +51,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
               new XAttribute("ContainerSpaceId", propertySet.ContainerSpaceId),
               new XAttribute("IsRoot", propertySet.IsRoot),
               from a in propertySet.Definition().PropertyDefinitions
-              where propertySet.GetLocalPropertyValue(a).ComputeBy != PropertyComputation.Ignored
+              where propertySet.GetLocalPropertyValue(a).ComputeBy != PropertyComputation.None
               select PropToXml(propertySet, a)));
     }
 
@@ -63,14 +63,14 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
     {
       PropertyValue v = propertySet.GetLocalPropertyValue(propDef);
       if (v.ComputeBy == PropertyComputation.Variable ||
-          v.ComputeBy == PropertyComputation.Expression)
+          v.ComputeBy == PropertyComputation.Formula)
         return new XElement("Property",
                                     new XAttribute("name", propDef.QualifiedName),
                                     new XAttribute("computation", v.ComputeBy.ToString().ToLower()),
                                     new XAttribute("type", propDef.TypeInfo.Name),
                                     new XAttribute("value", v.LocalValue)
                                    );
-      else if (v.ComputeBy == PropertyComputation.Ignored)
+      else if (v.ComputeBy == PropertyComputation.None)
       {
         // The caller filters out Ignored properties before calling this, so this branch is never
         // reached from ToXml1.
@@ -145,9 +145,9 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
             continue;
           }
           
-          if (computation == PropertyComputation.Ignored)
+          if (computation == PropertyComputation.None)
           {
-            propertySet.SetValue(name, null, PropertyComputation.Ignored);
+            propertySet.SetValue(name, null, PropertyComputation.None);
             continue;
           }
           else if (computation == PropertyComputation.Literal)

@@ -64,7 +64,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                                         ));
         }
 
-        public override StandaloneServerType StandaloneServerType { get { return StandaloneServerType.EverywhereServerGateway; } }
+        public override StandaloneServerType StandaloneServerType { get { return StandaloneServerType.ESG; } }
 
         public override string ToString()
         {

@@ -48,7 +48,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 							   string externalWebServerDownloadResponseTotalTimeMs, 
 							   string errorMessage,
 							   string serverId)
-			: base(PriorityLevel.AlwaysShow, "ESG Service")
+			: base(PriorityLevel.Audit, "ESG Service")
 		{
 			this.StartTime = startTime;
 			this.EndTime = endTime;

@@ -1,4 +1,3 @@
-using Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection;
 using GigaSpaces.Core.Metadata;
 using System;
 using System.Collections.Generic;

@@ -35,7 +35,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 			string serverId,
 			string endUserId,
 			string endUserSessionId)
-			: base(PriorityLevel.Trace, "ESG Service")
+			: base(PriorityLevel.Verbose, "ESG Service")
 		{
 			StartTime = startTime;
 			EndTime = endTime;

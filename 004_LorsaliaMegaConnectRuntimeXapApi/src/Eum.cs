@@ -22,7 +22,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi {
         /// session must be non-null, since it is dereferenced at once. rDef may be null, which
         /// leaves ResourceDefinitionId and ApplicationName null.
         /// </summary>
-        public RemoteSessionApplicationLogEntry( RemoteSession session, ResourceDefinition rDef ) : base( PriorityLevel.Tier0
+        public RemoteSessionApplicationLogEntry( RemoteSession session, ResourceDefinition rDef ) : base( PriorityLevel.Reporting
                                                                                             , "End User Mgmt" ) {
             // Order matters. This captures the EventId the base constructor assigned before the
             // next line replaces it with the session id. Swapping the two lines would make both
@@ -101,7 +101,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi {
         /// fields stay null, while missing host fields become empty strings.
         /// </summary>
         public RemoteSessionLogEntry( RemoteSession session, ResourceDefinition rDef, RemoteHostStatus rHost )
-            : base( PriorityLevel.Tier0, "End User Mgmt" ) {
+            : base( PriorityLevel.Reporting, "End User Mgmt" ) {
             // Here EventId is simply the session id, and no separate id is kept from the base
             // value, unlike the application log entry.
             EventId = session.RemoteSessionId;

@@ -1,5 +1,4 @@
 using Lorsalia.Utilities.Generic;
-using Lorsalia.Utilities.Generic.LoggerNative;
 
 namespace Lorsalia.MegaConnect.Runtime.XapApi
 {

@@ -69,14 +69,6 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 
 
     [Serializable]
-    [RequiresBackwardCompatibility(false)]
-    public class LoginRolesList
-    {
-        public List<LoginRoleInfo> LoginRoles { get; set; } = new List<LoginRoleInfo>();
-
-    }
-
-    [Serializable]
     [RequiresBackwardCompatibility]
     public class LoginRolesListCustomType : SimpleTypeInfo<LoginRolesList>
     {

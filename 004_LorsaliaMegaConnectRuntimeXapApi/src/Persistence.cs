@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using Lorsalia.Utilities.Generic;
 using GigaSpaces.Core.Metadata;
-using Lorsalia.CloudConnect.Runtime2.Support;
-using Lorsalia.CloudConnect.Runtime2.Persistency;
 using Lorsalia.CloudConnect.Utilities;
 using static Lorsalia.CloudConnect.Utilities.XapConnectionOptions;
-using static Lorsalia.CloudConnect.Runtime2.Persistency.XmlUtils;
 using NHibernate.Engine;
 using NHibernate.SqlTypes;
 using NHibernate.Type;
@@ -14,13 +11,8 @@ using NHibernate;
 using NHibernate.UserTypes;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Data;
-using Lorsalia.CloudConnect.Runtime2.Persistency.Hibernate;
+using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
-using Lorsalia.CloudConnect.Runtime2;
-using static Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection.VdiResourceManager;
-using Lorsalia.CloudConnect.Runtime2.CloudVm;
-using Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection;
-using ESG = Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection;
 
 namespace Lorsalia.MegaConnect.Runtime.XapApi
 {
@@ -56,7 +48,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 
         public bool IsMutable => false;
 
-        public object NullSafeGet(IDataReader rs, string[] names, object owner)
+        public object NullSafeGet(DbDataReader rs, string[] names, ISessionImplementor session, object owner)
         {
             // Only the first column name is used, matching the single blob column declared in
             // SqlTypes.
@@ -65,20 +57,20 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
             {
                 return null;
             }
-            return SerializationUtilities.DeserializeObjectFromByteArray<object>((byte[])NHibernateUtil.BinaryBlob.NullSafeGet(rs, names[0]));
+            return SerializationUtilities.DeserializeObjectFromByteArray<object>((byte[])NHibernateUtil.BinaryBlob.NullSafeGet(rs, names[0], session));
         }
 
-        public void NullSafeSet(IDbCommand cmd, object value, int index)
+        public void NullSafeSet(DbCommand cmd, object value, int index, ISessionImplementor session)
         {
             // Null and DBNull are both written as a database null.
             if (value == null || value == DBNull.Value)
             {
-                NHibernateUtil.String.NullSafeSet(cmd, null, index);
+                NHibernateUtil.String.NullSafeSet(cmd, null, index, session);
             }
             else
             {
                 byte[] objectBytes = SerializationUtilities.SerializeObjectToByteArray(value);
-                NHibernateUtil.BinaryBlob.Set(cmd, objectBytes, index);
+                NHibernateUtil.BinaryBlob.Set(cmd, objectBytes, index, session);
             }
 
         }
@@ -190,14 +182,14 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
     /// Reads datetime2 columns and marks every value as UTC. The stored value is not converted, so
     /// UTC must be written in the first place.
     /// </summary>
-    public class DateTime2TypeUtc : DateTimeType
+    public class DateTime2TypeUtc : DateTime2Type
     {
-        public DateTime2TypeUtc() : base(SqlTypeFactory.DateTime2)
+        public DateTime2TypeUtc() : base()
         {
         }
         public override string Name => "DateTime2Utc";
 
-        public override object Get(IDataReader rs, int index)
+        public override object Get(DbDataReader rs, int index, ISessionImplementor session)
         {
             var val = rs[index];
             try
@@ -218,7 +210,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         /// The value is written as is. Its Kind is not checked, so a local time would be stored and
         /// later read back as UTC.
         /// </summary>
-        public override void Set(IDbCommand st, object value, int index)
+        public override void Set(DbCommand st, object value, int index, ISessionImplementor session)
         {
             ((IDataParameter)st.Parameters[index]).Value = (DateTime)value;
         }
@@ -236,13 +228,9 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         }
 
         /// <summary>
-        /// Version increments use the current UTC time rather than adding to the previous value.
+        /// Version increments use the current UTC time rather than adding to the previous value
+        /// (the base Next returns Seed).
         /// </summary>
-        public override object Next(object current, ISessionImplementor session)
-        {
-            return Seed(session);
-        }
-
         public override object Seed(ISessionImplementor session)
         {
             return DateTime.UtcNow;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using Lorsalia.CloudConnect.Runtime2;
-using Lorsalia.CloudConnect.Runtime2.ACS.Service;
+using RemoteSessionProject = Lorsalia.MegaConnect.Runtime.XapApi.RemoteSession;
+using EndUserSessionProject = Lorsalia.MegaConnect.Runtime.XapApi.EndUserSession;
 using Lorsalia.Utilities.Generic;
 
 namespace Lorsalia.MegaConnect.Runtime.XapApi

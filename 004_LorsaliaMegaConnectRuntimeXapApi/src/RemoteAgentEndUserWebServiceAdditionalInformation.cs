@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using Lorsalia.CloudConnect.Common;
 using Lorsalia.Utilities;
 using Lorsalia.Utilities.Generic;
 

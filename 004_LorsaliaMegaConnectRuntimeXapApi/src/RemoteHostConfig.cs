@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GenericUtilities2;
 using GigaSpaces.Core.Metadata;
-using CloudConnectUtilities;
 using Lorsalia.Utilities.Generic;
-using VdiInterface;
 
 namespace Lorsalia.MegaConnect.Runtime.XapApi
 {
@@ -135,16 +132,16 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                     // Once the last recorded state is a graceful or ungraceful end, the stored
                     // build is not trusted, so the version is reported as undetermined before
                     // BuildVersion is read.
-                    if (LastRecordedState == RemoteHostState.RemoteHostEndGraceful ||
-                        LastRecordedState == RemoteHostState.RemoteHostEndUngracefully)
+                    if (LastRecordedState == RemoteHostState.Stopped ||
+                        LastRecordedState == RemoteHostState.LostContact)
                     {
-                        return RemoteHostVersionStatus.RemoteHostIsNotLoggedInAndVersionIsUndetermined;
+                        return RemoteHostVersionStatus.None;
                     }
 
                     var strVersion = ConfigProperties.GetLocalValueNoInheritanceCheck<string>(RemoteHostConfigurationProperties.BuildVersion);
                     // A host that never reported a build is treated as needing an update, not as
                     // unknown.
-                    if (string.IsNullOrEmpty(strVersion)) return RemoteHostVersionStatus.VersionUpdateIsRequired;
+                    if (string.IsNullOrEmpty(strVersion)) return RemoteHostVersionStatus.UpdateRequired;
 
                     // A non-empty BuildVersion that System.Version cannot parse throws here, and
                     // that surfaces from this indexed getter.
@@ -157,23 +154,23 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                         // only the stronger status. For example, Windows 7.4 gives required, 10.2
                         // gives recommended, and 11.0 is up to date.
                         if (version < WINDOWS_RH_PRIOR_TO_THIS_VERSION_UPDATE_IS_REQUIRED)
-                            return RemoteHostVersionStatus.VersionUpdateIsRequired;
+                            return RemoteHostVersionStatus.UpdateRequired;
 
                         if (version < WINDOWS_RH_PRIOR_TO_THIS_VERSION_UPDATE_IS_RECOMMENDED)
-                            return RemoteHostVersionStatus.VersionUpdateIsRecommended;
+                            return RemoteHostVersionStatus.UpdateRecommended;
                     }
                     else
                     {
                         // For Linux, 7.5.1.9572 is still required, while 7.5.1.9573 falls to
                         // recommended.
                         if (version < LINUX_RH_PRIOR_TO_THIS_VERSION_UPDATE_IS_REQUIRED)
-                            return RemoteHostVersionStatus.VersionUpdateIsRequired;
+                            return RemoteHostVersionStatus.UpdateRequired;
 
                         if (version < LINUX_RH_PRIOR_TO_THIS_VERSION_UPDATE_IS_RECOMMENDED)
-                            return RemoteHostVersionStatus.VersionUpdateIsRecommended;
+                            return RemoteHostVersionStatus.UpdateRecommended;
                     }
 
-                    return RemoteHostVersionStatus.VersionIsUpToDate;
+                    return RemoteHostVersionStatus.UpToDate;
                 }
 
                 return null;
@@ -262,7 +259,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         [SpaceExclude]
         public bool SupportsAppLaunch => ConfigProperties != null &&
                                          (ConfigProperties.GetValue<HostOsType>(RemoteHostConfigurationProperties.HostOsType) ==
-                                          GenericUtilities2.HostOsType.Windows ||
+                                          HostOsType.Windows ||
                                           new Version(ConfigProperties.GetValue<string>(RemoteHostConfigurationProperties.BuildVersion)) >=
                                           LINUX_RA_SUPPORTS_APP_LAUNCH);
 
@@ -272,7 +269,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         [SpaceExclude]
         public bool SupportsLongCmdLine => ConfigProperties != null &&
                                          (ConfigProperties.GetValue<HostOsType>(RemoteHostConfigurationProperties.HostOsType) ==
-                                          GenericUtilities2.HostOsType.Windows ||
+                                          HostOsType.Windows ||
                                           new Version(ConfigProperties.GetValue<string>(RemoteHostConfigurationProperties.BuildVersion)) >=
                                           LINUX_RA_SUPPORTS_LONG_ARGS);
     }
@@ -326,7 +323,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 
         public override StandaloneServerType StandaloneServerType
         {
-            get { return StandaloneServerType.RemoteAgentService; }
+            get { return StandaloneServerType.RemoteAgent; }
         }
 
         public RemoteAgentConfig IfEnabled()

@@ -1,8 +1,5 @@
 using System;
 using Lorsalia.CloudConnect.Utilities;
-using Lorsalia.CloudConnect.XAP.Resources;
-using Lorsalia.MegaConnect.Main.XAP.Resources;
-using Lorsalia.Runtime.XapSpace;
 using Lorsalia.Utilities;
 using Lorsalia.Utilities.Generic;
 

@@ -72,7 +72,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         /// </summary>
         public bool AllValuesInherited()
         {
-            return m_Properties.All(p => p.Value.ComputeBy == PropertyComputation.Inherited);
+            return m_Properties.All(p => p.Value.ComputeBy == PropertyComputation.Inherit);
         }
 
         public PropertyValue GetLocalPropertyValueNoInheritanceCheck(string propertyName, bool suppressInheritanceCheck = false)
@@ -95,7 +95,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                 var definition = this.Definition(pname);
                 return new PropertyValue(definition, true);
             });
-            DebuggingNoTranslate.AlwaysAssert(psv.ComputeBy == PropertyComputation.Declared,
+            DebuggingNoTranslate.AlwaysAssert(psv.ComputeBy == PropertyComputation.Literal,
                 "Using GetLocalValueNoInheritanceCheck with an inherited value");
             return (T)psv.LocalValue;
         }

@@ -3,9 +3,7 @@ using Microsoft.Win32;
 using Lorsalia.Utilities;
 using Lorsalia.Utilities.Generic;
 using System.IO;
-using Lorsalia.CloudConnect.XAP.Resources;
 using Lorsalia.CloudConnect.Utilities;
-using Lorsalia.CloudConnect.NHibernate;
 using System.Collections.Generic;
 using NHibernate;
 

@@ -108,9 +108,6 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 		public override AuthenticationAlgorithm Algorithm { get { return AuthenticationAlgorithm.SAML; } }
 	}
 
-	/// <summary>
-	/// This type has no XML constructor or DoToXml override, unlike the other methods in this file.
-	/// </summary>
 	[Serializable]
 	[RequiresBackwardCompatibility(false)]
 	public class IisWithWindowsAuthentication : UserAuthenticationMethod
@@ -119,6 +116,10 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 		{
 			User = user;
 		}
+
+		internal static bool IsRoot(XElement elt) { return elt.Name == "IisWithWindowsAuthentication"; }
+		internal IisWithWindowsAuthentication(XElement elt) { User = elt.Element("Username").Value; }
+		protected override XElement DoToXml() { return new XElement("IisWithWindowsAuthentication", new XElement("Username", User)); }
 
 		public override string UserName { get { return User; } }
 

@@ -39,6 +39,10 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                 return new UserAuthenticationKerberos(child);
             if (UserAuthenticationOAuth.IsRoot(child))
                 return new UserAuthenticationOAuth(child);
+            if (UserAuthenticationSAML.IsRoot(child))
+                return new UserAuthenticationSAML(child);
+            if (IisWithWindowsAuthentication.IsRoot(child))
+                return new IisWithWindowsAuthentication(child);
 
             // An unknown child name ends in a failed assert. Null is returned only if that assert
             // does not stop execution.

@@ -4,11 +4,8 @@ using System.Linq;
 using System.Xml.Linq;
 using Lorsalia.Utilities.Generic;
 using GigaSpaces.Core.Metadata;
-using Lorsalia.CloudConnect.Runtime2.Support;
-using Lorsalia.CloudConnect.Runtime2.Persistency;
 using Lorsalia.CloudConnect.Utilities;
 using static Lorsalia.CloudConnect.Utilities.XapConnectionOptions;
-using static Lorsalia.CloudConnect.Runtime2.Persistency.XmlUtils;
 using NHibernate.Engine;
 using NHibernate.SqlTypes;
 using NHibernate.Type;
@@ -16,13 +13,7 @@ using NHibernate;
 using NHibernate.UserTypes;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Data;
-using Lorsalia.CloudConnect.Runtime2.Persistency.Hibernate;
 using System.Diagnostics.CodeAnalysis;
-using Lorsalia.CloudConnect.Runtime2;
-using static Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection.VdiResourceManager;
-using Lorsalia.CloudConnect.Runtime2.CloudVm;
-using Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection;
-using ESG = Lorsalia.CloudConnect.Runtime2.ResourceManager.VdiConnection;
 using System.DirectoryServices;
 using System.DirectoryServices.AccountManagement;
 
@@ -125,7 +116,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         /// </summary>
         public EndUserSessionLogEntry(string endUserSessionId, string srcIp, string xForwardedFor, 
             AuthenticationInfo authenticationInfo, PortalClientInfo portalInfo,
-            EsgConnectionInfo esgInfo) : base(PriorityLevel.INFO, "End User Mgmt")
+            EsgConnectionInfo esgInfo) : base(PriorityLevel.Info, "End User Mgmt")
         {
             EndUserId = authenticationInfo.EndUserId;
             // Asserted bounds: the user id must be shorter than 100 characters, and the session id
@@ -216,7 +207,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         public SessionEndEntry()
         {
         }
-        public SessionEndEntry(string logRequestId, SessionEndReason reason) : base(PriorityLevel.INFO, "End User Mgmt")
+        public SessionEndEntry(string logRequestId, SessionEndReason reason) : base(PriorityLevel.Info, "End User Mgmt")
         {
             EventId = logRequestId;
             // The end time is taken in UTC when the entry is constructed, not when it is

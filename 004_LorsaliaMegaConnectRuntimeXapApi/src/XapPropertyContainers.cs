@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.IO;
 using System.Linq;
 
-using VdiInterface;
 
 using Lorsalia.Utilities.Generic;
 using Lorsalia.CloudConnect.Utilities;
@@ -38,7 +37,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 		static PropertySetDefinition sm_PropertySetDefinition =
 			new PropertySetDefinition(
 				FileUtilities.FindInCurrentAssemblyDirectory("ApplicationDisplayPropertyDefinition.xml", true),
-				PropertySetDisplayContext.ResourceDefinition.AttributeEvaluationVariables(ResourceType.RdpApplication));
+				ResourceDefinition.AttributeEvaluationVariables(PropertySetDisplayContext.ResourceDefinition, ResourceType.RdpApplication));
 
 		public override PropertySetDefinition Definition()
 		{

@@ -187,13 +187,13 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 				catch (JavaException e)
 				{
 					Console.WriteLine(@"*** JavaException while queuing logging request: {0}", e.Message);
-					Debugging.DebugMessage(@"*** JavaException while queuing logging request: {0}", e.Message);
+					Debugging.DebugMessage(true, @"*** JavaException while queuing logging request: {0}", e.Message);
 					return default;
 				}
 				catch (Exception e)
 				{
 					Console.WriteLine(@"*** Error while queuing logging request: {0}. {1}", e.Message, eventObject);
-					Debugging.DebugMessage(@"*** Error while queuing logging request: {0}. {1}", e.Message, eventObject);
+					Debugging.DebugMessage(true, @"*** Error while queuing logging request: {0}. {1}", e.Message, eventObject);
 					return default;
 				}
 			}

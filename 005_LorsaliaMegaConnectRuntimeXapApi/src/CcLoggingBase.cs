@@ -1,5 +1,4 @@
 using Lorsalia.Utilities.Generic;
-using Lorsalia.Utilities.Generic.Lorsalia_Extension_Methods;
 using System;
 
 namespace Lorsalia.MegaConnect.Runtime.XapApi

@@ -23,6 +23,8 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 
 		public LicenseInfo(LicenseType tp)
 		{
+			LicenseType = tp;
+			EditionType = EditionType.Unknown;
 			NumberOfSessionsAllowed = 0;
 			ExpirationDate = DateTime.MinValue;
 			Id = Utilities.Generic.StringUtilities.UniqueId();

@@ -191,6 +191,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
             return false;			
         return DeepCompareUtils.Result(
             base.DeepCompare(withVal) &&
+            DescriptorName == withVal.DescriptorName &&
             EndUserId == withVal.EndUserId &&
             TenantId == withVal.TenantId && 
             EndUserSessionId == withVal.EndUserSessionId &&

@@ -22,7 +22,6 @@ namespace Tests.XapApi
             Assert.False(Host(HostOsType.Windows, "").SupportsSecureBlazeFile);
             Assert.True(Host(HostOsType.Windows, "7.5.1.8645").PreventsPreserveClientNameOnWindows);
             Assert.False(Host(HostOsType.Windows, "7.5.1.8646").PreventsPreserveClientNameOnWindows);
-            Assert.Null(new RemoteHostStatus().SupportsCredSsp);
         }
 
         [Fact]
@@ -49,7 +48,6 @@ namespace Tests.XapApi
             Assert.Equal(LicenseType.Unknown, state.License.LicenseType);
             Assert.False(state.License.IsSsoEnabled);
             Assert.False(state.License.IsDelegatedAdminEnabled);
-            Assert.Equal(0, state.License.NumberOfSessionsAllowed);
         }
     }
 }

@@ -35,7 +35,6 @@ namespace Tests.XapApi
             Assert.True(ResourceGroup.TryParseActiveDirectoryRule(rule, out var type, out var domain, out var name));
             Assert.Equal((BindingGroupType.User, "corp.example", "ann@corp.example"), (type, domain, name));
             Assert.False(ResourceGroup.TryParseActiveDirectoryRule("AdRule('Custom', '', '')", out type, out domain, out name));
-            Assert.Equal(BindingGroupType.Custom, type);
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using Lorsalia.ApiConstants;
-using Lorsalia.CloudConnect.Common;
 using Lorsalia.Utilities.Generic;
 
 namespace Lorsalia.Utilities.Generic
