@@ -70,7 +70,7 @@ namespace Lorsalia.Utilities.Generic
 		private static extern int DsGetDcName(
 			[MarshalAs(UnmanagedType.LPTStr)] string ComputerName,
 			[MarshalAs(UnmanagedType.LPTStr)] string DomainName,
-			[In] IntPtr DomainGuid,
+			[In] int DomainGuid,
 			[MarshalAs(UnmanagedType.LPTStr)] string SiteName,
 			DSGETDCNAME_FLAGS Flags,
 			out IntPtr pDOMAIN_CONTROLLER_INFO);
@@ -120,7 +120,7 @@ namespace Lorsalia.Utilities.Generic
 						// cache without network calls, as the flag's own comment states.
 						flags |= DSGETDCNAME_FLAGS.DS_BACKGROUND_ONLY;
 					}
-					var ret = DsGetDcName(null, domain, IntPtr.Zero, controllerParam, flags, out infoPtr);
+					var ret = DsGetDcName(null, domain, 0, controllerParam, flags, out infoPtr);
 					if (ret == 0)
 					{
 						info = (DOMAIN_CONTROLLER_INFO)Marshal.PtrToStructure(infoPtr, typeof(DOMAIN_CONTROLLER_INFO));

@@ -182,12 +182,6 @@ namespace Lorsalia.Utilities.Generic
             {
                 if (disposing)
                 {
-                    // The thread is stopped before its handles go, and a disposed sampler is no
-                    // longer handed out by GetReusableAsyncSystemInfo.
-                    AsyncRefreshThreadStop?.Set();
-                    m_Thread?.Join();
-                    foreach (var entry in s_AsyncInfoCache.Where(e => e.Value == this).ToList())
-                        s_AsyncInfoCache.TryRemove(entry.Key, out _);
                     m_LogStream?.Dispose();
                     m_LogStream = null;
                     AsyncRefreshThreadStop?.Dispose();

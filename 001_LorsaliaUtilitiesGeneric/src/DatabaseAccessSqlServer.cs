@@ -264,7 +264,7 @@ namespace Lorsalia.Utilities.Generic
             localBackupDirectory = DefaultBackupDirectory();
             // The instance name is stripped, so "host\inst" gives "host".
             var server = System.Text.RegularExpressions.Regex.Replace(this.Server, @"[\\].*$", "");
-            if (server != "." && !NetworkUtilities2.IsLocalHost(server))
+            if (server != "." && !NetworkUtilities2.IsLocalHost(Server))
             {
                 var m = Regex.Match(localBackupDirectory, @"^([a-z]):\\", RegexOptions.IgnoreCase);
                 if (m.Success)
@@ -423,7 +423,7 @@ namespace Lorsalia.Utilities.Generic
             finally
             {
                 // The temporary copy is removed whether or not the restore succeeded.
-                FileUtilities.DeleteFileIfPossible(localTempName, false);
+                FileUtilities.DeleteFileIfPossible(localTempName);
             }
         }
 
@@ -464,7 +464,7 @@ namespace Lorsalia.Utilities.Generic
             }
             finally
             {
-                FileUtilities.DeleteFileIfPossible(localTempName, false);
+                FileUtilities.DeleteFileIfPossible(localTempName);
             }
         }
 

@@ -13,7 +13,6 @@ namespace Lorsalia.Utilities.Generic
     [Flags]
     public enum GetFilesAndDirectoriesOptions
     {
-        None = 0,
         Recursive = 1,
         IgnoreReadErrors = 2,
     }

@@ -12,15 +12,7 @@ namespace Lorsalia.Utilities.Generic
 
         public enum TcpTableType
         {
-            BasicListener,
-            BasicConnections,
-            BasicAll,
-            OwnerPidListener,
-            OwnerPidConnections,
-            OwnerPidAll,
-            OwnerModuleListener,
-            OwnerModuleConnections,
-            OwnerModuleAll,
+            OwnerPidAll = 5,
         }
 
         [StructLayout(LayoutKind.Sequential)]

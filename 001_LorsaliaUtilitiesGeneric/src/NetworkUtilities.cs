@@ -814,8 +814,8 @@ namespace Lorsalia.Utilities.Generic
                 string fqdn = IPGlobalProperties.GetIPGlobalProperties().DomainName;
                 string hostname = Dns.GetHostName();
                 fqdn = "." + fqdn;
-                // The domain is appended only when there is one and the host name does not already end with it.
-                if (fqdn != "." && !hostname.EndsWith(fqdn))
+                // The domain is appended only when the host name does not already end with it.
+                if (!hostname.EndsWith(fqdn))
                 {
                     hostname += fqdn;
                 }

@@ -108,7 +108,7 @@ namespace Lorsalia.Utilities.Generic
 
             // The connectProcesses keyword expands to a fixed list of names before splitting.
             procNames = Regex.Replace(procNames, @"connectProcesses",
-                "gs-cli,gs,RemoteAgentWebService,RemoteAgentService,RemoteAgentServiceNRA,CloudConnectBLService,ClientWebServiceWindowService,AdminWebService,LorsaliaSecureGateway,AccessServer,AccessServer64"
+                "gs-cli,gs,RemoteAgentWebService,RemoteAgentService,RemoteAgentServiceNRA,CloudConnectBLService,ClientWebServiceWindowService,AdminWebService,LorsaliaSecureGateway|AccessServer|AccessServer64"
                 , RegexOptions.IgnoreCase);
             var allProcs = procNames.CslSplit().Select(CanonicalizeProcessName).Distinct().ToList();
             // Every host gets its own copy, so appending to one host's list in FindProcesses

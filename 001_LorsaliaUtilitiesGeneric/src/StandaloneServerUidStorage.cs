@@ -1,9 +1,8 @@
 namespace Lorsalia.Utilities.Generic
 {
-    /// <summary>Where PersistentUid keeps its id file; None keeps no file.</summary>
+    /// <summary>Where PersistentUid keeps its id file.</summary>
     public enum StandaloneServerUidStorage
     {
-        None,
         AppData,
         LocalDirectory,
     }

@@ -325,15 +325,6 @@ namespace Lorsalia.Utilities.Generic
           }
           await Task.Delay(pollingInterval);
         }
-        // A stale entry of an earlier process with the same (reused) id is not this process.
-        if (info != null && info.ProcessName != processName)
-        {
-          info = null;
-        }
-      }
-      else
-      {
-        m_ProcessDictionary.TryRemove(processID, out info);
       }
 
       // End event

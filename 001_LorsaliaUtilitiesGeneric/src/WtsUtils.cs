@@ -11,31 +11,12 @@ namespace Lorsalia.Utilities.Generic
     /// </summary>
     public enum WTS_INFO_CLASS
     {
-        WTSInitialProgram,
-        WTSApplicationName,
-        WTSWorkingDirectory,
-        WTSOEMId,
-        WTSSessionId,
-        WTSUserName,
-        WTSWinStationName,
-        WTSDomainName,
-        WTSConnectState,
-        WTSClientBuildNumber,
-        WTSClientName,
-        WTSClientDirectory,
-        WTSClientProductId,
-        WTSClientHardwareId,
-        WTSClientAddress,
-        WTSClientDisplay,
-        WTSClientProtocolType,
-        WTSIdleTime,
-        WTSLogonTime,
-        WTSIncomingBytes,
-        WTSOutgoingBytes,
-        WTSIncomingFrames,
-        WTSOutgoingFrames,
-        WTSClientInfo,
-        WTSSessionInfo,
+        WTSSessionId = 4,
+        WTSConnectState = 8,
+        WTSClientBuildNumber = 9,
+        WTSClientName = 10,
+        WTSClientProtocolType = 16,
+        WTSSessionInfo = 24,
     }
 
     /// <summary>

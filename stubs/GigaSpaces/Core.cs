@@ -11,41 +11,33 @@ namespace GigaSpaces.Core
     public const long FOREVER = long.MaxValue;
   }
 
-  /// <summary>None behaves as UpdateOrWrite. The upper-case names are the same values under the callers' other spelling.</summary>
+  /// <summary>None behaves as UpdateOrWrite. The callers spell the modifiers both ways; the upper-case names are the same values.</summary>
   [Flags]
   public enum WriteModifiers
   {
     None = 0,
-    WriteOnly = 1,
-    UpdateOnly = 2,
+    WRITE_ONLY = 1,
+    UPDATE_ONLY = 2,
     UpdateOrWrite = 4,
     PartialUpdate = 8,
-    WRITE_ONLY = WriteOnly,
-    UPDATE_ONLY = UpdateOnly,
     UPDATE_OR_WRITE = UpdateOrWrite,
     PARTIAL_UPDATE = PartialUpdate,
   }
 
-  /// <summary>DirtyRead also sees entries locked by another transaction; ExclusiveReadLock locks what a transaction reads.</summary>
+  /// <summary>DIRTY_READ also sees entries locked by another transaction; EXCLUSIVE_READ_LOCK locks what a transaction reads.</summary>
   [Flags]
   public enum ReadModifiers
   {
     None = 0,
-    DirtyRead = 1,
-    ExclusiveReadLock = 2,
-    DIRTY_READ = DirtyRead,
-    EXCLUSIVE_READ_LOCK = ExclusiveReadLock,
+    DIRTY_READ = 1,
+    EXCLUSIVE_READ_LOCK = 2,
   }
 
   public class SecurityContext
   {
     public SecurityContext(string username, string password)
     {
-      Username = username;
-      Password = password;
     }
-    public string Username { get; }
-    public string Password { get; }
   }
 
   public interface ILeaseContext<T> { }
@@ -105,7 +97,6 @@ namespace GigaSpaces.Core
 
     T Take<T>(T template, ITransaction tx = null, long timeout = 0);
     T TakeById<T>(IdQuery<T> query, ITransaction tx = null, long timeout = 0);
-    T[] TakeMultiple<T>(T template, ITransaction tx = null, int maxItems = int.MaxValue);
 
     IAsyncResult<T> BeginRead<T>(T template, long timeout, AsyncCallback<T> callback, object state);
     T EndRead<T>(IAsyncResult<T> asyncResult);

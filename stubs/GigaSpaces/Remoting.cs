@@ -186,11 +186,10 @@ namespace GigaSpaces.XAP.Remoting.Executors
       m_Reducer = reducer;
     }
 
-    public int Timeout { get; set; } = 60000;
-
+    /// <summary>Each call may take 60 seconds, the unicast builder's default timeout.</summary>
     public T CreateProxy()
     {
-      return (T)new ServiceCallProxy(typeof(T), m_Proxy, Timeout, true, m_Reducer).GetTransparentProxy();
+      return (T)new ServiceCallProxy(typeof(T), m_Proxy, 60000, true, m_Reducer).GetTransparentProxy();
     }
   }
 }

@@ -122,7 +122,7 @@ namespace GigaSpaces.Core
     public List<object> Fetch(Type type, Func<object, bool> match, SqlWhere order, Transaction tx, long timeout,
       ReadModifiers mods, int max, bool take, bool ifExists, string[] projections)
     {
-      bool dirty = (mods & ReadModifiers.DirtyRead) != 0 && !take;
+      bool dirty = (mods & ReadModifiers.DIRTY_READ) != 0 && !take;
       var deadline = Deadline(timeout);
       lock (this)
       {
@@ -145,7 +145,7 @@ namespace GigaSpaces.Core
             foreach (var e in hits)
             {
               if (take && tx == null) m_Entries.Remove(e);
-              else if (tx != null && (take || (mods & ReadModifiers.ExclusiveReadLock) != 0))
+              else if (tx != null && (take || (mods & ReadModifiers.EXCLUSIVE_READ_LOCK) != 0))
               {
                 e.LockedBy = tx;
                 e.TakenInTxn |= take;
@@ -161,8 +161,8 @@ namespace GigaSpaces.Core
     public ILeaseContext<T> Write<T>(T obj, Transaction tx, long lease, long timeout, WriteModifiers mods)
     {
       if (obj == null) throw new ArgumentNullException(nameof(obj));
-      bool update = (mods & (WriteModifiers.UpdateOnly | WriteModifiers.PartialUpdate)) != 0;
-      if (update && (mods & WriteModifiers.WriteOnly) != 0) throw new ArgumentException("WriteOnly cannot be combined with an update modifier");
+      bool update = (mods & (WriteModifiers.UPDATE_ONLY | WriteModifiers.PartialUpdate)) != 0;
+      if (update && (mods & WriteModifiers.WRITE_ONLY) != 0) throw new ArgumentException("WRITE_ONLY cannot be combined with an update modifier");
       var type = obj.GetType();
       var info = EntryType.Of(type);
       var id = info.IdOf(obj);
@@ -181,7 +181,7 @@ namespace GigaSpaces.Core
           }
           bool absent = existing == null || existing.TakenInTxn;
           if (absent && update) throw new EntryNotInSpaceException("Entry " + type.Name + " " + id + " is not in the space");
-          if (!absent && (mods & WriteModifiers.WriteOnly) != 0) throw new JavaException("Entry " + type.Name + " " + id + " is already in the space");
+          if (!absent && (mods & WriteModifiers.WRITE_ONLY) != 0) throw new JavaException("Entry " + type.Name + " " + id + " is already in the space");
 
           object stored;
           if (!absent && (mods & WriteModifiers.PartialUpdate) != 0)

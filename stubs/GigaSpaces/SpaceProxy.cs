@@ -151,11 +151,6 @@ namespace GigaSpaces.Core
       return ById(query, tx, timeout, ReadModifiers.None, true).FirstOrDefault();
     }
 
-    public T[] TakeMultiple<T>(T template, ITransaction tx = null, int maxItems = int.MaxValue)
-    {
-      return ByTemplate(template, tx, 0, ReadModifiers.None, maxItems, true);
-    }
-
     public IAsyncResult<T> BeginRead<T>(T template, long timeout, AsyncCallback<T> callback, object state)
     {
       return AsyncResult<T>.Start(() => Read(template, null, timeout), callback, state);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,7 +44,8 @@ namespace Tests.CloudConnect
         [Fact]
         public void ADatabaseUserNeedsAPassword()
         {
-            Assert.ThrowsAny<Exception>(() => new DbConfiguration("s", "d", "u"));
+            var e = Assert.Throws<ApplicationException>(() => new DbConfiguration("s", "d", "u"));
+            Assert.StartsWith("User and password must be non-blank", e.Message);
         }
 
         [Fact]
@@ -52,7 +54,11 @@ namespace Tests.CloudConnect
             var cfg = new DbConfiguration("127.0.0.1", "ConnectionBroker", assembly: typeof(DbConfiguration).Assembly);
             using (var factory = cfg.CreateFactory())
             {
-                Assert.NotNull(factory);
+                // The file's connection string is replaced by one built from the configuration.
+                var provider = ((NHibernate.Engine.ISessionFactoryImplementor)factory).ConnectionProvider;
+                var connection = new SqlConnectionStringBuilder((string)provider.GetType()
+                    .GetProperty("ConnectionString", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(provider));
+                Assert.Equal(("127.0.0.1", "ConnectionBroker", true), (connection.DataSource, connection.InitialCatalog, connection.IntegratedSecurity));
             }
         }
     }
@@ -118,6 +124,9 @@ namespace Tests.CloudConnect
             var state = (LicenseOperationState)s_LicenseManager.GetMethod("InternalGetLicenseState", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { SiteLicenseInfo.FromXml(SiteInfo()), null, new Dictionary<LicenseType, byte[]>(), false });
             Assert.Equal(LicenseStatus.LicenseUnlicensed, state.Status);
+            Assert.Equal(LicenseType.Unknown, state.License.LicenseType);
+            Assert.False(state.License.IsSsoEnabled);                  // no licence turns no feature on
+            Assert.False(state.License.IsDelegatedAdminEnabled);
             var unreadable = (LicenseOperationState)s_LicenseManager.GetMethod("Validate").Invoke(null, new object[] { "", SiteInfo(), s_Salt, false });
             Assert.Equal(LicenseStatus.LicenseCorrupted, unreadable.Status);
         }

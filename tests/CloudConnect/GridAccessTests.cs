@@ -30,6 +30,7 @@ namespace Tests.CloudConnect
     }
 
     // Each test works in a space of its own (a URL of its own) on the GigaSpaces stand-in.
+    [Collection("XapCaches")]
     public class GridAccessTests
     {
         private readonly ISpaceProxy m_Proxy = XapConnectionOptions.GetSpaceProxy(

@@ -23,6 +23,7 @@ namespace Tests.Network
                 packet[50] ^= 1;
                 Assert.Null(WakeOnLan.ParseWolPacket(packet));
             }
+            Assert.Throws<ArgumentException>(() => WakeOnLan.CreateDatagram("01:23:45:67:89"));
         }
 
         [Fact]
@@ -47,12 +48,6 @@ namespace Tests.Network
             Assert.Equal("10.0.0.5", NetworkUtilities.GetPreferredIpAddress(ips(all.Take(4).ToArray())).ToString());
             Assert.Equal("2001:db8::1", NetworkUtilities.GetPreferredIpAddress(ips(all), "^2001:").ToString());
             Assert.Null(NetworkUtilities.GetPreferredIpAddress(ips(all.Take(2).ToArray())));
-        }
-
-        [Fact]
-        public void BadMacAddressIsRefused()
-        {
-            Assert.Throws<ArgumentException>(() => WakeOnLan.CreateDatagram("01:23:45:67:89"));
         }
 
         [Fact]

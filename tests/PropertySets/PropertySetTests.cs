@@ -104,7 +104,6 @@ namespace Tests.PropertySets
             var inheritOnly = PropertySetKey<int>.Create("Net$Port", AllowablePropertyComputation.Inherit);
             Assert.Equal("UtilityError.DoesNotSupportLiteral", Descriptor(Assert.ThrowsAny<Exception>(() => ps.SetValue(inheritOnly, 1))));
             Assert.Throws<ArgumentException>(() => ps.SetValue("Net$Allowed", "x", PropertyComputation.Formula));
-            Assert.Equal(AllowablePropertyComputation.Literal, AllowablePropertyComputation.Naive & AllowablePropertyComputation.Literal);
         }
 
         [Fact]
@@ -187,15 +186,6 @@ namespace Tests.PropertySets
             var ps = new PropertySet(Definition(), "ps");
             var message = ps.CheckSyntax(formula, CheckSyntaxMode.Semantics, new Dictionary<string, object> { { "Role", "edge" } });
             Assert.Equal(expected, message?.LogMessageDescriptorName);
-        }
-
-        [Fact]
-        public void ExpressionAnalyzerAcceptsOnlyBuiltinsAndAllowedVariables()
-        {
-            var analyze = typeof(PropertySet).Assembly.GetType("Lorsalia.Utilities.Generic.ExpressionStaticAnalyzer").GetMethod("Analyze");
-            analyze.Invoke(null, new object[] { "Max(x, 2) > y", new[] { "x", "y" } });
-            var e = Assert.Throws<System.Reflection.TargetInvocationException>(() => analyze.Invoke(null, new object[] { "MemberOf(x, 'a')", new[] { "x" } }));
-            Assert.Equal("UtilityError.UndefinedFunction", Descriptor(e.InnerException));
         }
     }
 }

@@ -41,10 +41,10 @@ namespace Tests.Utilities
             Assert.False(m_Verbose.Value);
         }
 
+        // An unknown option is refused as the service program shows it (Service/PrecheckServiceProcessTests).
         [Fact]
-        public void UnknownOptionOrPositionalArgumentRunsNoHandler()
+        public void PositionalArgumentBeyondMaxArgsRunsNoHandler()
         {
-            Assert.False(Parser().Execute(new[] { "/bogus" }));
             Assert.False(Parser().Execute(new[] { "extra" }));
             Assert.Empty(m_Ran);
         }

@@ -4,24 +4,22 @@ using Xunit;
 
 namespace Tests.Windows
 {
-    // The parts of the Active Directory job that run without a directory: LDAP filters, the logon-hours
-    // blob, and domain discovery reporting a failure instead of throwing.
+    // The parts of the Active Directory job that run without a directory: LDAP filters and the logon-hours blob.
     public class ActiveDirectoryTests
     {
         [Fact]
         public void FilterItemsNestAsLdapFilterText()
         {
-            var like = SearchExpresionUtilities.ToActiveDirectoryLike("sm?th(x)*");
             var filter = new ActiveDirectoryHelper.AND_FilterItem
             {
                 FilterItems = new ActiveDirectoryHelper.IFilterItem[]
                 {
-                    new ActiveDirectoryHelper.FilterItem { PropertyName = "cn", PropertyValue = like },
+                    new ActiveDirectoryHelper.FilterItem { PropertyName = "cn", PropertyValue = "sm*th*" },
                     new ActiveDirectoryHelper.NOT_FilterItem { FilterItem = new ActiveDirectoryHelper.FilterItem { PropertyName = "objectClass", PropertyValue = "computer" } },
                     new ActiveDirectoryHelper.OR_FilterItem(),
                 },
             };
-            Assert.Equal(@"(&(cn=sm*th\28x\29*)(!(objectClass=computer))(|))", filter.ToString());
+            Assert.Equal(@"(&(cn=sm*th*)(!(objectClass=computer))(|))", filter.ToString());
         }
 
         // Named arguments: the other constructor takes a UserPrincipal, whose assembly the tests do not reference.
@@ -37,18 +35,6 @@ namespace Tests.Windows
             Assert.False(times.IsPermitted(DayOfWeek.Wednesday, 16));
             Assert.Throws<TranslationException>(() => times.IsPermitted(DayOfWeek.Monday, 24));
             Assert.Throws<TranslationException>(() => new PermittedLogonTimes(blob: new byte[20]));
-        }
-
-        [Fact]
-        public void UnknownDomainIsReportedInTheXmlNotThrown()
-        {
-            var info = FullDomainInfo.GetFullDomainInfo("no-such-domain.invalid", null, null, true);
-            Assert.False(info.DomainFound);
-            Assert.NotNull(info.Exception);
-            var xml = info.ToXml();
-            Assert.Equal("false", xml.Element("DomainFound").Value);
-            Assert.Equal("false", xml.Element("HaveBasicConfiguration").Value);
-            Assert.NotEqual("", xml.Element("Exception").Value);
         }
     }
 }

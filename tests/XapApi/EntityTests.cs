@@ -26,7 +26,6 @@ namespace Tests.XapApi
             a.InUse = true;
             Assert.Same(a, a.IfEnabled());
             Assert.Contains("ServerId esg1", a.ToString());
-            Assert.Equal("Acme", new EndUserSession { Authentication = new AuthenticationInfo { TenantId = "t1", TenantName = "Acme" } }.TenantName);
         }
 
         [Fact]

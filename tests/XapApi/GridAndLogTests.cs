@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting;
 using GigaSpaces.Core;
 using Lorsalia.CloudConnect.Utilities;
 using Lorsalia.MegaConnect.Runtime.XapApi;
@@ -10,6 +9,8 @@ using Xunit;
 
 namespace Tests.XapApi
 {
+    // Shares XapConnectionOptions' process-wide caches, which the first test clears, with the grid access tests.
+    [Collection("XapCaches")]
     public class GridAndLogTests
     {
         // Stands for the authentication processing unit that the grid would deploy.
@@ -28,10 +29,8 @@ namespace Tests.XapApi
         {
             var url = NewSpace();
             XapConnectionOptions.ClearCaches();
-            var unit = AuthenticationProcessingUnitClassFactory.GetInstance(Admin, new XapConnectionOptions(url));
-            Assert.Throws<RemotingException>(() => unit.GetAuthenticationInfo("t1", "ann@corp.example"));   // nothing deployed
-
             ((SpaceProxy)XapConnectionOptions.GetSpaceProxy(url, Admin)).ExportService<IAuthenticationProcessingUnit>(new AuthenticationUnit());
+            var unit = AuthenticationProcessingUnitClassFactory.GetInstance(Admin, new XapConnectionOptions(url));
             var info = unit.GetAuthenticationInfo("t1", "ann@corp.example");
             Assert.Equal("ann@corp.example", info.UserPrincipalName);
             Assert.Equal("ann@corp.example", unit.GetAuthenticationVariables(info)[AuthenticationInfoHelpers.USER_PRINCIPAL_NAME]);

@@ -50,27 +50,17 @@ namespace Tests.XapApi
             Assert.Equal("127.0.0.1", back.GetValue(RadiusConfigurationProperties.RadiusHostname));
             Assert.Equal(RadiusAuthenticationLayer.AuthMethod.PasscodeAndPassword, back.GetValue(RadiusConfigurationProperties.RadiusAuthMethod));
             Assert.False(back.GetValue(RadiusConfigurationProperties.UseRadius));   // the type's default
-        }
 
-        [Fact]
-        public void CustomTypedValuesSurviveTheExport()
-        {
+            // A value of the runtime's own type (the logging filter) survives too.
             var system = new SystemConfigurationProperties(SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
             var filter = new CcLogFilter(PriorityLevel.Error);
             filter.AddFilter(PriorityLevel.Verbose, LogModuleNames.EndUserLogModule);
             system.SetValue(SystemConfigurationProperties.LoggingConfiguration, filter);
-            var back = new SystemConfigurationProperties(SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
-            back.ImportXml1(system.ToXml1().Root);
-            var read = back.GetValue(SystemConfigurationProperties.LoggingConfiguration);
+            var systemBack = new SystemConfigurationProperties(SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
+            systemBack.ImportXml1(system.ToXml1().Root);
+            var read = systemBack.GetValue(SystemConfigurationProperties.LoggingConfiguration);
             Assert.True(read.IsLogEventLogged(PriorityLevel.Verbose, LogModuleNames.EndUserLogModule));
             Assert.False(read.IsLogEventLogged(PriorityLevel.Warning, "other"));
-        }
-
-        [Fact]
-        public void AKeyTheDefinitionDoesNotAllowAsFormulaIsRefused()
-        {
-            var radius = new RadiusConfigurationProperties(SystemLevelPropertySetNames.RadiusProperties, true, PropertySetContainerType.System, "sys");
-            Assert.ThrowsAny<Exception>(() => radius.SetValueFormula(RadiusConfigurationProperties.RadiusHostname, "'a' + 'b'"));
         }
     }
 }

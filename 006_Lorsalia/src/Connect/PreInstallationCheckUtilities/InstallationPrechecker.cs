@@ -476,7 +476,7 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
             EnvironmentInfo(result);
             RunTest(result, "WMIIsRunning", td =>
             {
-                var si = SystemInformationClassFactory.GetSystemInformation(null, null, null, null, SystemInfoItem.All, 0, 0, true);
+                var si = SystemInformationClassFactory.GetSystemInformation(null, null, null, null, SystemInfoItem.All & ~SystemInfoItem.Network, 0, 0, true);
                 AddItem(td, "SystemInformation", si.ToXml().Root);
 
             }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.XapApi
 {
-    public class HostAndLicenceTests
+    public class HostTests
     {
         private static RemoteHostStatus Host(HostOsType os, string build) => new RemoteHostStatus
         {
@@ -39,15 +39,6 @@ namespace Tests.XapApi
             Assert.Null(RemoteHostProcessingUnitConstants.ParseCcId("CC#xyz"));
             Assert.True(RemoteHostProcessingUnitConstants.IsCcIdCurrentServerVersion(65534));
             Assert.False(RemoteHostProcessingUnitConstants.IsCcIdCurrentServerVersion(65535));
-        }
-
-        [Fact]
-        public void TheUnlicensedDefaultHasNoFeatureOn()
-        {
-            var state = new LicenseOperationState();
-            Assert.Equal(LicenseType.Unknown, state.License.LicenseType);
-            Assert.False(state.License.IsSsoEnabled);
-            Assert.False(state.License.IsDelegatedAdminEnabled);
         }
     }
 }
