@@ -126,11 +126,10 @@ namespace Lorsalia.Utilities.Generic
 			AutoUpnIfOneDomain = autoUpnIfOneDomain;
 			m_MinimalNumberOfHelpers = minimalNumberOfHelpers;
 			m_CleanupTimeoutSeconds = cleanupTimeoutSeconds;
-			// A timeout below 2 seconds is raised to 2, so the check below always passes and the
-			// cleanup timer is always created.
-			if (m_CleanupTimeoutSeconds < Defaults.MINIMUM_CLEANUP_FREQUENCY_SECONDS)
+			// A frequency below 2 seconds is raised to 2, so the cleanup timer always repeats.
+			if (cleanupFrequencySeconds < Defaults.MINIMUM_CLEANUP_FREQUENCY_SECONDS)
 			{
-				m_CleanupTimeoutSeconds = Defaults.MINIMUM_CLEANUP_FREQUENCY_SECONDS;
+				cleanupFrequencySeconds = Defaults.MINIMUM_CLEANUP_FREQUENCY_SECONDS;
 			}
 			m_Pools = new List<Pool>();
 			m_PoolsByDomainName = new ConcurrentDictionary<string, Pool>();

@@ -182,6 +182,9 @@ namespace Lorsalia.Utilities.Generic
             {
                 if (disposing)
                 {
+                    // The thread is stopped before its handles go.
+                    AsyncRefreshThreadStop?.Set();
+                    m_Thread?.Join();
                     m_LogStream?.Dispose();
                     m_LogStream = null;
                     AsyncRefreshThreadStop?.Dispose();

@@ -268,7 +268,7 @@ namespace Lorsalia.Utilities.Generic
         /// Counts all instance fields, plus only those properties that have a setter;
         /// compiler-generated members are not counted.
         /// </summary>
-        public static int GetNumberOfWritablePropertiesAndMembers(Type type)
+        public static int GetNumberOfWritablePropertiesAndMembers(this Type type)
         {
             var members = type.GetMembers(
                   System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public |

@@ -81,7 +81,7 @@ namespace Lorsalia.Utilities.Generic
         {
             // Pins the number of writable SystemInformation members. Adding or removing one trips
             // this, as a prompt to update the forwarding properties above and ToXml together.
-            DebuggingNoTranslate.AlwaysAssert(ReflectionUtilities.GetNumberOfWritablePropertiesAndMembers(typeof(SystemInformation)) == 38, "Number of system info fields has changed");
+            DebuggingNoTranslate.AlwaysAssert(typeof(SystemInformation).GetNumberOfWritablePropertiesAndMembers() == 38, "Number of system info fields has changed");
             return true;
         }
         /// <summary>

@@ -161,7 +161,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
             }
             // Expects 12 writable members; adding one requires adding its element below and
             // updating this count.
-            DebuggingNoTranslate.AlwaysAssert(ReflectionUtilities.GetNumberOfWritablePropertiesAndMembers(typeof(CloudConnectSystemConfiguration)) == 12, @"Unexpected number of properties");
+            DebuggingNoTranslate.AlwaysAssert(typeof(CloudConnectSystemConfiguration).GetNumberOfWritablePropertiesAndMembers() == 12, @"Unexpected number of properties");
             // Element order here defines the exported layout and differs from the property
             // declaration order.
             return new XElement("CloudConnectSystemConfiguration",

@@ -11,17 +11,15 @@ namespace GigaSpaces.Core
     public const long FOREVER = long.MaxValue;
   }
 
-  /// <summary>None behaves as UpdateOrWrite. The callers spell the modifiers both ways; the upper-case names are the same values.</summary>
+  /// <summary>None behaves as UPDATE_OR_WRITE.</summary>
   [Flags]
   public enum WriteModifiers
   {
     None = 0,
     WRITE_ONLY = 1,
     UPDATE_ONLY = 2,
-    UpdateOrWrite = 4,
-    PartialUpdate = 8,
-    UPDATE_OR_WRITE = UpdateOrWrite,
-    PARTIAL_UPDATE = PartialUpdate,
+    UPDATE_OR_WRITE = 4,
+    PARTIAL_UPDATE = 8,
   }
 
   /// <summary>DIRTY_READ also sees entries locked by another transaction; EXCLUSIVE_READ_LOCK locks what a transaction reads.</summary>

@@ -161,7 +161,7 @@ namespace GigaSpaces.Core
     public ILeaseContext<T> Write<T>(T obj, Transaction tx, long lease, long timeout, WriteModifiers mods)
     {
       if (obj == null) throw new ArgumentNullException(nameof(obj));
-      bool update = (mods & (WriteModifiers.UPDATE_ONLY | WriteModifiers.PartialUpdate)) != 0;
+      bool update = (mods & (WriteModifiers.UPDATE_ONLY | WriteModifiers.PARTIAL_UPDATE)) != 0;
       if (update && (mods & WriteModifiers.WRITE_ONLY) != 0) throw new ArgumentException("WRITE_ONLY cannot be combined with an update modifier");
       var type = obj.GetType();
       var info = EntryType.Of(type);
@@ -184,7 +184,7 @@ namespace GigaSpaces.Core
           if (!absent && (mods & WriteModifiers.WRITE_ONLY) != 0) throw new JavaException("Entry " + type.Name + " " + id + " is already in the space");
 
           object stored;
-          if (!absent && (mods & WriteModifiers.PartialUpdate) != 0)
+          if (!absent && (mods & WriteModifiers.PARTIAL_UPDATE) != 0)
           {
             stored = Cloner.Copy(existing.Value);
             info.MergeInto(stored, Cloner.Copy(obj));

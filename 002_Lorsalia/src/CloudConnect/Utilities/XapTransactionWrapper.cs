@@ -78,13 +78,13 @@ namespace Lorsalia.CloudConnect.Utilities
 		public ILeaseContext<T> Update<T>(ISpaceProxy space, T obj, long leaseTime)
 		{
 			// Zero is the operation timeout; UpdateOrWrite inserts when no matching entry exists.
-			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.UpdateOrWrite);
+			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.UPDATE_OR_WRITE);
 		}
 
 		public ILeaseContext<T> PartialUpdate<T>(ISpaceProxy space, T obj, long leaseTime)
 		{
 			// PartialUpdate writes only the non-null fields of obj.
-			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.PartialUpdate);
+			return space.Write(obj, m_Transaction, leaseTime, 0, WriteModifiers.PARTIAL_UPDATE);
 		}
 		#region destructor + dispose
 		~XapTransactionWrapper()
