@@ -127,7 +127,7 @@ namespace Lorsalia.Utilities.Generic
         {
             if (!enabled) return;
             if (destination != null) destination.WriteLine(prefix + Format(format, args));
-            else OutputDebugString(prefix + Format(format, args));
+            else OutputDebugStringPrefix(true, prefix, format, args);
         }
 
         public static string InnerMessageOrMessage(this Exception exception)
@@ -135,7 +135,7 @@ namespace Lorsalia.Utilities.Generic
             return (exception.InnerException ?? exception).Message;
         }
 
-        private static string Format(string format, object[] args)
+        internal static string Format(string format, object[] args)
         {
             return args == null || args.Length == 0 ? format : string.Format(format, args);
         }
@@ -155,7 +155,7 @@ namespace Lorsalia.Utilities.Generic
 
         private static void Write(string category, string level, string format, object[] args)
         {
-            Trace.WriteLine(args == null || args.Length == 0 ? format : string.Format(format, args), category + " " + level);
+            Trace.WriteLine(DebuggingNoTranslate.Format(format, args), category + " " + level);
         }
     }
 

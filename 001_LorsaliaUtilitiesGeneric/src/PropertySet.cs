@@ -75,7 +75,7 @@ namespace Lorsalia.Utilities.Generic
             m_Properties = new ConcurrentDictionary<string, PropertyValue>(def.PropertyDefinitions.Select(v => new KeyValuePair<string, PropertyValue>(v.QualifiedName, new PropertyValue(v, true))));
             // Only the first top-level Section is read; ProcessSection recurses into nested ones.
             XElement firstSection = doc.Element("PropertySet").Element("Section");
-            ProcessSection(firstSection, "");
+            ProcessSection(firstSection);
         }
 
         protected T ShallowCopy<T>(T to) where T : PropertySet
@@ -87,20 +87,10 @@ namespace Lorsalia.Utilities.Generic
         /// Each property's qualified name is found by following the section names through the
         /// definition, so sections without the name prefix add nothing to it.
         /// </summary>
-        private void ProcessSection(XElement section, string qualifiedNamePrefix)
+        private void ProcessSection(XElement section)
         {
-            string catName;
-            string sectionName = XDocumentUtilities.AttributeValue(section, "name", "");
-            if (string.IsNullOrWhiteSpace(sectionName))
-                catName = qualifiedNamePrefix;
-            else if (string.IsNullOrWhiteSpace(qualifiedNamePrefix))
-                catName = sectionName;
-            else
-                catName = qualifiedNamePrefix + PropertySection.SECTION_SEPARATOR + sectionName;
-
             foreach (var prop in section.Elements("Property"))
             {
-                string propName = prop.Attribute("name").Value;
                 string qualifiedPropName = PropertySetExtensions.QualifiedPropertyName(m_Definition, prop);
                 // A missing computation attribute means literal; parsing ignores case.
                 PropertyComputation computation = (PropertyComputation)(Enum.Parse(typeof(PropertyComputation), XDocumentUtilities.AttributeValue(prop, "computation", "literal"), true));
@@ -132,7 +122,7 @@ namespace Lorsalia.Utilities.Generic
 
             foreach (var sect in section.Elements("Section"))
             {
-                ProcessSection(sect, catName);
+                ProcessSection(sect);
             }
         }
 
