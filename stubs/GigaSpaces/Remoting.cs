@@ -54,6 +54,9 @@ namespace GigaSpaces.XAP.Remoting
       public MethodInfo Method { get; set; }
     }
 
+    /// <summary>Milliseconds a call may take unless the builder says otherwise.</summary>
+    internal const int DefaultTimeoutMs = 60000;
+
     readonly Type m_Interface;
     readonly SpaceProxy m_Space;
     readonly int m_TimeoutMs;
@@ -167,7 +170,7 @@ namespace GigaSpaces.XAP.Remoting.Executors
     }
 
     /// <summary>Milliseconds a call may take before it fails with a TimeoutException (0 or less: no limit).</summary>
-    public int Timeout { get; set; } = 60000;
+    public int Timeout { get; set; } = ServiceCallProxy.DefaultTimeoutMs;
 
     public T CreateProxy()
     {
@@ -189,7 +192,7 @@ namespace GigaSpaces.XAP.Remoting.Executors
     /// <summary>Each call may take 60 seconds, the unicast builder's default timeout.</summary>
     public T CreateProxy()
     {
-      return (T)new ServiceCallProxy(typeof(T), m_Proxy, 60000, true, m_Reducer).GetTransparentProxy();
+      return (T)new ServiceCallProxy(typeof(T), m_Proxy, ServiceCallProxy.DefaultTimeoutMs, true, m_Reducer).GetTransparentProxy();
     }
   }
 }

@@ -212,7 +212,7 @@ namespace GigaSpaces.Core
         if (x == null) return null;
         var m = FindMember(x.GetType(), name);
         if (m == null) return null;
-        try { x = m is PropertyInfo pi ? pi.GetValue(x) : ((FieldInfo)m).GetValue(x); }
+        try { x = EntryType.Get(m, x); }
         catch (TargetInvocationException) { return null; }
       }
       return x;
