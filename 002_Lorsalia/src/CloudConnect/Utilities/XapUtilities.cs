@@ -72,9 +72,7 @@ namespace Lorsalia.CloudConnect.Utilities
 
 		static MemberInfo FindMember(Type type, Type attribute, bool mustExist)
 		{
-			var member = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Cast<MemberInfo>()
-				.Concat(type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-				.FirstOrDefault(m => Attribute.IsDefined(m, attribute, true));
+			var member = ReflectionUtilities.MembersWithAttribute(type, attribute).FirstOrDefault();
 			Debugging.AlwaysAssert(CloudConnectUtilitiesError.CannotIdentifyPropertyFor, member != null || !mustExist, attribute.Name, type.Name);
 			return member;
 		}
