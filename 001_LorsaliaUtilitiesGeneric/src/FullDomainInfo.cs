@@ -147,14 +147,6 @@ namespace Lorsalia.Utilities.Generic
                 Secured ? AuthenticationTypes.Secure : AuthenticationTypes.None);
         }
 
-        private static SearchResult FindOne(DirectoryEntry root, string filter, SearchScope scope, params string[] properties)
-        {
-            using (var searcher = new DirectorySearcher(root, filter, properties, scope))
-            {
-                return searcher.FindOne();
-            }
-        }
-
         /// <summary>
         /// The ages are stored as negative counts of 100 ns; "never" (long.MinValue) becomes 0 days.
         /// </summary>
@@ -162,13 +154,13 @@ namespace Lorsalia.Utilities.Generic
         {
             using (var domainEntry = Entry(DefaultNamingContext))
             {
-                var r = FindOne(domainEntry, "(objectClass=*)", SearchScope.Base,
+                var r = ActiveDirectorySet.FindOne(domainEntry, SearchScope.Base, "(objectClass=*)", new[] {
                     ActiveDirectorySet.c_propertyName_minPwdLength, ActiveDirectorySet.c_propertyName_maxPwdAge,
-                    ActiveDirectorySet.c_propertyName_minPwdAge, ActiveDirectorySet.c_propertyName_lockoutThreshold);
-                MinPasswordLength = Convert.ToInt32(Value(r, ActiveDirectorySet.c_propertyName_minPwdLength) ?? 0);
-                LockoutThreshold = Convert.ToInt32(Value(r, ActiveDirectorySet.c_propertyName_lockoutThreshold) ?? 0);
-                MaxPasswordAgeDays = AgeDays(Value(r, ActiveDirectorySet.c_propertyName_maxPwdAge));
-                MinPasswordAgeDays = AgeDays(Value(r, ActiveDirectorySet.c_propertyName_minPwdAge));
+                    ActiveDirectorySet.c_propertyName_minPwdAge, ActiveDirectorySet.c_propertyName_lockoutThreshold });
+                MinPasswordLength = Convert.ToInt32(r?.TryGetPropertyValue(ActiveDirectorySet.c_propertyName_minPwdLength) ?? 0);
+                LockoutThreshold = Convert.ToInt32(r?.TryGetPropertyValue(ActiveDirectorySet.c_propertyName_lockoutThreshold) ?? 0);
+                MaxPasswordAgeDays = AgeDays(r?.TryGetPropertyValue(ActiveDirectorySet.c_propertyName_maxPwdAge));
+                MinPasswordAgeDays = AgeDays(r?.TryGetPropertyValue(ActiveDirectorySet.c_propertyName_minPwdAge));
             }
         }
 
@@ -176,11 +168,6 @@ namespace Lorsalia.Utilities.Generic
         {
             long ticks = Convert.ToInt64(value ?? 0L);
             return ticks == long.MinValue ? 0 : TimeSpan.FromTicks(Math.Abs(ticks)).TotalDays;
-        }
-
-        private static object Value(SearchResult r, string name)
-        {
-            return r != null && r.Properties.Contains(name) && r.Properties[name].Count > 0 ? r.Properties[name][0] : null;
         }
 
         /// <summary>
@@ -191,15 +178,15 @@ namespace Lorsalia.Utilities.Generic
         {
             using (var partitions = Entry("CN=Partitions," + configurationNamingContext))
             {
-                var r = FindOne(partitions, "(objectClass=*)", SearchScope.Base, ActiveDirectorySet.c_propertyName_upnSuffixes);
+                var r = ActiveDirectorySet.FindOne(partitions, SearchScope.Base, "(objectClass=*)", new[] { ActiveDirectorySet.c_propertyName_upnSuffixes });
                 var suffixes = r != null && r.Properties.Contains(ActiveDirectorySet.c_propertyName_upnSuffixes)
                     ? r.Properties[ActiveDirectorySet.c_propertyName_upnSuffixes].Cast<object>().Select(s => s.ToString())
                     : Enumerable.Empty<string>();
                 UpnSuffixes = new[] { DnsName }.Concat(suffixes).Distinct(StringComparer.OrdinalIgnoreCase).ToArray();
                 UpnSuffixesLc = UpnSuffixes.Select(s => s.ToLower()).ToArray();
-                var crossRef = FindOne(partitions, $"(&(objectClass=crossRef)(nCName={DefaultNamingContext}))", SearchScope.OneLevel,
-                    ActiveDirectorySet.c_propertyName_netBiosName, ActiveDirectorySet.c_propertyName_dnsRoot);
-                NetBiosName = (string)Value(crossRef, ActiveDirectorySet.c_propertyName_netBiosName);
+                var crossRef = ActiveDirectorySet.FindOne(partitions, SearchScope.OneLevel, $"(&(objectClass=crossRef)(nCName={DefaultNamingContext}))",
+                    new[] { ActiveDirectorySet.c_propertyName_netBiosName, ActiveDirectorySet.c_propertyName_dnsRoot });
+                NetBiosName = (string)crossRef?.TryGetPropertyValue(ActiveDirectorySet.c_propertyName_netBiosName);
                 NetBiosNameLc = NetBiosName?.ToLower();
             }
         }

@@ -16,7 +16,7 @@ namespace Lorsalia.Utilities.Generic
         /// <param name="user">"domain\user", "user@domain" or a local user name</param>
         public Impersonator(string user, string password)
         {
-            m_Token = ServiceControllerHelper.LogonUser(user, password, NativeMethods.LOGON32_LOGON_INTERACTIVE);
+            m_Token = ServiceControllerHelper.LogonUser(user, password, LOGON32_TYPE.LOGON32_LOGON_INTERACTIVE);
             try
             {
                 m_Context = WindowsIdentity.Impersonate(m_Token);

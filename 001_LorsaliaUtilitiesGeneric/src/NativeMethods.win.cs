@@ -7,15 +7,12 @@ namespace Lorsalia.Utilities.Generic
     internal static partial class NativeMethods
     {
         #region logon (advapi32)
-        internal const int LOGON32_LOGON_INTERACTIVE = 2;
-        internal const int LOGON32_LOGON_NETWORK = 3;
-        internal const int LOGON32_PROVIDER_DEFAULT = 0;
         internal const int ERROR_LOGON_FAILURE = 1326;
         internal const int ERROR_INSUFFICIENT_BUFFER = 122;
 
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         internal static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword,
-            int dwLogonType, int dwLogonProvider, out IntPtr phToken);
+            LOGON32_TYPE dwLogonType, LOGON32_PROVIDER dwLogonProvider, out IntPtr phToken);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         internal static extern bool CloseHandle(IntPtr hObject);

@@ -71,6 +71,7 @@ namespace Lorsalia.Utilities.Generic
         {
             var now = DateTime.Now;
             var rows = new List<FeatureSet>();
+            var wmiFeatures = columns.Except(CustomFeatures).Where(f => f != SampleTime).ToList();
             var scope = WmiUtils.ConnectToManagementScope(@"\\{0}\root\cimv2", m_Host, m_User, m_Password);
             using (var searcher = new ManagementObjectSearcher(scope, new ObjectQuery("SELECT * FROM Win32_Process")))
             {
@@ -84,7 +85,7 @@ namespace Lorsalia.Utilities.Generic
                     }
                     var fs = new FeatureSet();
                     fs.Set(SampleTime, now);
-                    foreach (var feature in columns.Except(CustomFeatures).Where(f => f != SampleTime))
+                    foreach (var feature in wmiFeatures)
                     {
                         var value = mo.Properties.Cast<PropertyData>().FirstOrDefault(p => p.Name == feature.Name)?.Value;
                         if (value != null)

@@ -1,6 +1,4 @@
-using System;
 using System.Text;
-using System.Text.RegularExpressions;
 
 namespace Lorsalia.Utilities.Generic
 {
@@ -45,17 +43,12 @@ namespace Lorsalia.Utilities.Generic
             return sb.ToString();
         }
 
+        /// <summary>
+        /// Unlike StringUtilities.IsValidRegex, the empty pattern counts as valid; null does not.
+        /// </summary>
         public static bool IsValidRegEx(string pattern)
         {
-            try
-            {
-                new Regex(pattern);
-                return true;
-            }
-            catch (ArgumentException)
-            {
-                return false;
-            }
+            return pattern == "" || StringUtilities.IsValidRegex(pattern);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Lorsalia.Utilities.Generic
         /// </summary>
         public static void SetCredentialsWithValidation(ServiceController sc, string user, string password, bool requireLocalAdmin)
         {
-            var token = LogonUser(user, password, NativeMethods.LOGON32_LOGON_NETWORK);
+            var token = LogonUser(user, password, LOGON32_TYPE.LOGON32_LOGON_NETWORK);
             try
             {
                 if (requireLocalAdmin)
@@ -72,7 +72,7 @@ namespace Lorsalia.Utilities.Generic
         /// <summary>
         /// Returns the logon token; the caller closes it.
         /// </summary>
-        internal static IntPtr LogonUser(string user, string password, int logonType)
+        internal static IntPtr LogonUser(string user, string password, LOGON32_TYPE logonType)
         {
             string domain = null;
             int index = user.IndexOf('\\');
@@ -81,7 +81,7 @@ namespace Lorsalia.Utilities.Generic
                 domain = user.Substring(0, index);
                 user = user.Substring(index + 1);
             }
-            if (!NativeMethods.LogonUser(user, domain, password, logonType, NativeMethods.LOGON32_PROVIDER_DEFAULT, out IntPtr token))
+            if (!NativeMethods.LogonUser(user, domain, password, logonType, LOGON32_PROVIDER.LOGON32_PROVIDER_DEFAULT, out IntPtr token))
             {
                 int error = Marshal.GetLastWin32Error();
                 if (error == NativeMethods.ERROR_LOGON_FAILURE)

@@ -77,7 +77,8 @@ namespace Lorsalia.Utilities.Generic
     /// </summary>
     public enum LOGON32_TYPE : int
     {
-        LOGON32_LOGON_INTERACTIVE = 2
+        LOGON32_LOGON_INTERACTIVE = 2,
+        LOGON32_LOGON_NETWORK = 3,
     }
 
     public enum LOGON32_PROVIDER : int

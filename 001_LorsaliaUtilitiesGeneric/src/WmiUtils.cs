@@ -17,7 +17,7 @@ namespace Lorsalia.Utilities.Generic
         public static ManagementScope ConnectToManagementScope(string pathFormat, string host, string user = null, string password = null,
             Action<string, int> onError = null)
         {
-            bool local = string.IsNullOrEmpty(host) || NetworkUtilities2.IsLocalHost(host);
+            bool local = NetworkUtilities2.IsLocalHost(host);
             var options = new ConnectionOptions { Impersonation = ImpersonationLevel.Impersonate, EnablePrivileges = true };
             if (!local && !string.IsNullOrEmpty(user))
             {

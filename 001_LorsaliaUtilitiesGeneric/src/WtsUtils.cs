@@ -212,7 +212,7 @@ namespace Lorsalia.Utilities.Generic
         /// </summary>
         public static int GetSessionCount(string host, bool includeSystemSessions, TextWriter infoStream)
         {
-            bool local = string.IsNullOrEmpty(host) || NetworkUtilities2.IsLocalHost(host);
+            bool local = NetworkUtilities2.IsLocalHost(host);
             IntPtr server = local ? IntPtr.Zero : OpenServer(host);
             if (!local && server == IntPtr.Zero)
             {
