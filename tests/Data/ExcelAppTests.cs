@@ -10,8 +10,8 @@ namespace Tests.Data
 {
     public class ExcelAppTests
     {
-        // ExcelApp's constructor finds Excel's process from its window through user32, which Mono lacks: the
-        // wrapper is made without it and drives the in-memory Excel stand-in.
+        // ExcelApp's constructor asks user32 for the window of a separate Excel process; the stand-in has no window, so
+        // the constructor fails on every platform: the wrapper is made without it and drives the in-memory stand-in.
         private static ExcelApp Excel()
         {
             var xl = (ExcelApp)FormatterServices.GetUninitializedObject(typeof(ExcelApp));

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using System.IO.Pipes;
 using Xunit;
 
 namespace Tests.Service
@@ -39,25 +38,6 @@ namespace Tests.Service
             Assert.Equal(0, exitCode);
             Assert.Contains("Unrecognized option: '/bogus'", output);
             Assert.DoesNotContain("Exception", output);
-        }
-
-        // Under Mono the worker cannot start: its method creates the InstallationPrechecker, whose
-        // List<System.Windows.Controls.ComboBoxItem> field needs WPF. The worker thread dies before it opens the pipe
-        // (/tmp/CoreFxPipe_<name> under Mono) and takes the process with it, so a client finds no one listening.
-        [Fact]
-        public void RunUnderMonoDiesOnTheWorkerBeforeListeningOnThePipe()
-        {
-            var process = Start("/run");
-            using (var client = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut))
-            {
-                Assert.ThrowsAny<System.Exception>(() => client.Connect(3000));
-            }
-            var output = Finish(process, out int exitCode);
-            Assert.NotEqual(0, exitCode);
-            Assert.Contains("TypeLoadException", output);
-            Assert.Contains("InstallationPrechecker:m_DatabaseInstances", output);
-            Assert.Contains("PresentationFramework", output);
-            Assert.False(File.Exists("/tmp/CoreFxPipe_" + PipeName));
         }
     }
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using Lorsalia.Utilities.Generic;
 using Xunit;
 
 namespace Tests.Windows
 {
-    // The parts of the Active Directory job that run without a directory: LDAP filters and the logon-hours blob.
+    // The parts of the Active Directory job that run without a directory: LDAP filters, the logon-hours blob and the
+    // domain rules of ActiveDirectorySet.
     public class ActiveDirectoryTests
     {
         [Fact]
@@ -35,6 +37,36 @@ namespace Tests.Windows
             Assert.False(times.IsPermitted(DayOfWeek.Wednesday, 16));
             Assert.Throws<TranslationException>(() => times.IsPermitted(DayOfWeek.Monday, 24));
             Assert.Throws<TranslationException>(() => new PermittedLogonTimes(blob: new byte[20]));
+        }
+
+        private static FullDomainInfo Domain(string dnsName, string netBiosName, params string[] upnSuffixes) => new FullDomainInfo
+        {
+            DomainFound = true, HaveBasicConfiguration = true, DnsName = dnsName, DnsNameLc = dnsName.ToLower(),
+            NetBiosName = netBiosName, NetBiosNameLc = netBiosName.ToLower(),
+            UpnSuffixes = upnSuffixes, UpnSuffixesLc = upnSuffixes.Select(s => s.ToLower()).ToArray(),
+        };
+
+        // Each domain's FullDomainInfo is handed in, as ActiveDirectoryInfo.AddToSetPlainText does.
+        [Fact]
+        public void DomainsMustBeDistinctAndAUserNameMustNameOne()
+        {
+            AuthenticationErrorId Error(Action call) => Assert.Throws<AuthenticationException>(call).ErrorId;
+            using (var set = new ActiveDirectorySet())
+            {
+                Assert.True(set.Add("corp.example", fullDomainInfo: Domain("corp.example", "CORP", "corp.example.com")));
+                Assert.Equal(AuthenticationErrorId.DuplicateDomain, Error(() => set.Add("x", fullDomainInfo: Domain("Corp.Example", "CORP2"))));
+                Assert.Equal(AuthenticationErrorId.DuplicateDomain, Error(() => set.Add("x", fullDomainInfo: Domain("corp2.example", "corp"))));
+                Assert.False(set.Add("x", ignoreDuplicates: true, fullDomainInfo: Domain("corp.example", "CORP2")));
+                Assert.Equal(AuthenticationErrorId.DuplicateDomain, Error(() => set.Add("sales.example", fullDomainInfo: Domain("sales.example", "SALES", " Corp.Example.COM"))));
+                // The refused domain left nothing behind.
+                Assert.True(set.Add("sales.example", fullDomainInfo: Domain("sales.example", "SALES")));
+                Assert.Equal(2, set.PoolsCount);
+
+                Assert.Equal(AuthenticationErrorId.NoSuchDomain, Error(() => set.GetHelper(@"OTHER\bob")));
+                Assert.Equal(AuthenticationErrorId.NoSuchDomain, Error(() => set.GetHelper("bob@other.example")));
+                Assert.Equal(AuthenticationErrorId.MissingDomainQualifier, Error(() => set.GetHelper("bob", forUserAccess: true)));
+                Assert.Equal(AuthenticationErrorId.MissingDomainQualifier, Error(() => set.GetHelper("bob@other.example", forUserAccess: true)));
+            }
         }
     }
 }

@@ -17,13 +17,6 @@ namespace Tests.XapApi
             Assert.Equal(21, sets.Count);
             foreach (var set in sets)
             {
-                // TenantProperties holds an ActiveDirectoryList, whose ActiveDirectoryInfo has a field of an
-                // AccountManagement type: Mono has no such assembly, so the type does not load there.
-                if (set == typeof(TenantProperties) && Type.GetType("Mono.Runtime") != null)
-                {
-                    Assert.Throws<TypeInitializationException>(() => TenantProperties.PropertySetDefinition);
-                    continue;
-                }
                 var definition = (PropertySetDefinition)set.GetFields(BindingFlags.Static | BindingFlags.NonPublic)
                     .Single(f => f.FieldType == typeof(PropertySetDefinition)).GetValue(null);
                 var keyHolder = set == typeof(CloudConnectBLServiceConfigurationProperties) ? typeof(CloudConnectBLConfigurationProperties) : set;
