@@ -76,11 +76,7 @@ namespace Lorsalia.Utilities.Generic
 
         public static void AssertPropertyCount(Type type, int expected)
         {
-            // The counts are written against the instance fields and readable properties (a set-only
-            // property holds nothing to compare); without set-only properties this is the count that
-            // ReflectionUtilities2.GetNumberOfPropertiesAndMembers gives.
-            int actual = ReflectionUtilities2.GetNumberOfPropertiesAndMembers(type) - type.GetProperties(
-                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Count(p => !p.CanRead);
+            int actual = ReflectionUtilities2.GetNumberOfPropertiesAndMembers(type);
             DebuggingNoTranslate.AlwaysAssert(actual == expected, "{0} has {1} members; DeepCompare expects {2}", type.Name, actual, expected);
         }
     }

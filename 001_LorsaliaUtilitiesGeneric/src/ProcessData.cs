@@ -150,7 +150,7 @@ namespace Lorsalia.Utilities.Generic
         /// <summary>
         /// Lower-cases and drops a trailing ".exe", so "Foo.EXE" and "foo" compare equal.
         /// </summary>
-        private static string CanonicalizeProcessName(string nm) => Regex.Replace(nm, @"[.]exe$", "").ToLower();
+        private static string CanonicalizeProcessName(string nm) => Regex.Replace(nm.ToLower(), @"[.]exe$", "");
 
         private static List<ProcessInformation> FindProcesses(string host, List<string> values, CancellationToken? token = null, bool useRegex = false)
         {

@@ -325,6 +325,9 @@ namespace Lorsalia.Utilities.Generic
           }
           await Task.Delay(pollingInterval);
         }
+        // An entry that an older process left under a reused id is not this process's.
+        if (info != null && info.ProcessName != processName)
+          info = null;
       }
 
       // End event

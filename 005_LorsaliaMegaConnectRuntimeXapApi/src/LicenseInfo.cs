@@ -24,7 +24,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
 		public LicenseInfo(LicenseType tp)
 		{
 			LicenseType = tp;
-			EditionType = EditionType.Unknown;
+			EditionType = EditionType.Professional;
 			NumberOfSessionsAllowed = 0;
 			ExpirationDate = DateTime.MinValue;
 			Id = Utilities.Generic.StringUtilities.UniqueId();

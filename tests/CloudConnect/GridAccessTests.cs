@@ -6,29 +6,11 @@ using GigaSpaces.Core;
 using GigaSpaces.Core.Exceptions;
 using GigaSpaces.Core.Metadata;
 using Lorsalia.CloudConnect.Utilities;
+using Lorsalia.MegaConnect.Runtime.XapApi;
 using Xunit;
 
 namespace Tests.CloudConnect
 {
-    [SpaceClass]
-    public class CcPerson
-    {
-        [SpaceID(AutoGenerate = false)]
-        public string PersonId { get; set; }
-        [SpaceRouting]
-        public string Group { get; set; }
-        public string Name { get; set; }
-        public int? Age { get; set; }
-    }
-
-    [SpaceClass]
-    public class CcEchoRequest : ProcessItem
-    {
-        [SpaceID(AutoGenerate = false)]
-        public string RequestId { get; set; }
-        public string Text { get; set; }
-    }
-
     // Each test works in a space of its own (a URL of its own) on the GigaSpaces stand-in.
     [Collection("XapCaches")]
     public class GridAccessTests
@@ -36,37 +18,38 @@ namespace Tests.CloudConnect
         private readonly ISpaceProxy m_Proxy = XapConnectionOptions.GetSpaceProxy(
             XapUtilities.CreateUrl("cc-" + Guid.NewGuid().ToString("N"), "127.0.0.1"), new SpaceCredentials("adminXapUser"));
 
-        private void AddPeople()
+        // The grid's own entity (005), stored as the processing units store it.
+        private void AddHosts()
         {
-            m_Proxy.Add(new CcPerson { PersonId = "p1", Group = "g", Name = "alice", Age = 30 });
-            m_Proxy.Add(new CcPerson { PersonId = "p2", Group = "g", Name = "albert", Age = 12 });
-            m_Proxy.Add(new CcPerson { PersonId = "p3", Group = "g", Name = "bob", Age = 40 });
+            m_Proxy.Add(new RemoteHostStatus { RemoteHostId = "h1", HostName = "alice", IsUsable = true });
+            m_Proxy.Add(new RemoteHostStatus { RemoteHostId = "h2", HostName = "albert", IsUsable = false });
+            m_Proxy.Add(new RemoteHostStatus { RemoteHostId = "h3", HostName = "bob", IsUsable = true });
         }
 
         [Fact]
         public void EntitiesAreWrittenQueriedAndTakenUnderATransaction()
         {
-            AddPeople();
-            var query = new QueryBuilder<CcPerson>();
-            query.AddLikeConstraint<CcPerson, string>(p => p.Name, "al%");
-            query.AddConstraint<CcPerson, int?>(p => p.Age, "> ?", 20);
-            Assert.Equal("Name rlike ? and Age > ? and rownum <= 10000", query.QueryString);
+            AddHosts();
+            var query = new QueryBuilder<RemoteHostStatus>();
+            query.AddLikeConstraint<RemoteHostStatus, string>(h => h.HostName, "al%");
+            query.AddConstraint<RemoteHostStatus, bool?>(h => h.IsUsable, "= ?", true);
+            Assert.Equal("HostName rlike ? and IsUsable = ? and rownum <= 10000", query.QueryString);
             var found = m_Proxy.ReadMultipleCommitted(query);
-            Assert.Equal("alice", Assert.Single(found).Name);
+            Assert.Equal("alice", Assert.Single(found).HostName);
 
             using (var txn = new XapTransactionWrapper())
             {
-                Assert.Equal("alice", txn.TakeById<CcPerson>(m_Proxy, "p1").Name);
+                Assert.Equal("alice", txn.TakeById<RemoteHostStatus>(m_Proxy, "h1").HostName);
             }
-            Assert.True(m_Proxy.Exists<CcPerson>("p1"));   // disposed without commit: aborted
+            Assert.True(m_Proxy.Exists<RemoteHostStatus>("h1"));   // disposed without commit: aborted
 
             using (var txn = new XapTransactionWrapper())
             {
-                txn.TakeById<CcPerson>(m_Proxy, "p1");
+                txn.TakeById<RemoteHostStatus>(m_Proxy, "h1");
                 txn.Commit();
             }
-            Assert.False(m_Proxy.Exists<CcPerson>("p1"));
-            Assert.Equal(new[] { "p2", "p3" }, m_Proxy.ReadSpaceIDs<CcPerson>().OrderBy(x => x));
+            Assert.False(m_Proxy.Exists<RemoteHostStatus>("h1"));
+            Assert.Equal(new[] { "h2", "h3" }, m_Proxy.ReadSpaceIDs<RemoteHostStatus>().OrderBy(x => x));
         }
 
         [Fact]
@@ -81,35 +64,36 @@ namespace Tests.CloudConnect
         [Fact]
         public void AddRefusesADuplicateAndUpdateAnAbsentEntryNamesIt()
         {
-            AddPeople();
-            Assert.ThrowsAny<Exception>(() => m_Proxy.Add(new CcPerson { PersonId = "p1", Name = "again" }));
-            var e = Assert.Throws<EntryNotInSpaceException>(() => m_Proxy.Update(new CcPerson { PersonId = "zz", Name = "x" }));
-            Assert.Equal("Space does not contain CcPerson having PersonId = zz", e.Message);
+            AddHosts();
+            Assert.Throws<JavaException>(() => m_Proxy.Add(new RemoteHostStatus { RemoteHostId = "h1", HostName = "again" }));
+            Assert.Equal("alice", m_Proxy.ReadCommittedById<RemoteHostStatus>("h1").HostName);
+            var e = Assert.Throws<EntryNotInSpaceException>(() => m_Proxy.Update(new RemoteHostStatus { RemoteHostId = "zz", HostName = "x" }));
+            Assert.Equal("Space does not contain RemoteHostStatus having RemoteHostId = zz", e.Message);
         }
 
         [Fact]
         public void TakeByIdWaitsItsDefaultSecondsForALockedEntry()
         {
-            AddPeople();
+            AddHosts();
             var holder = new XapTransactionWrapper();
-            Assert.NotNull(m_Proxy.ReadByIdAndLock<CcPerson>("p2", holder.Txn));
+            Assert.NotNull(m_Proxy.ReadByIdAndLock<RemoteHostStatus>("h2", holder.Txn));
             Task.Run(() => { Thread.Sleep(300); holder.Abort(); });
             using (var txn = new XapTransactionWrapper())
             {
-                Assert.Equal("albert", txn.TakeById<CcPerson>(m_Proxy, "p2").Name);
+                Assert.Equal("albert", txn.TakeById<RemoteHostStatus>(m_Proxy, "h2").HostName);
             }
         }
 
         [Fact]
         public void ReadByIdAndLockTellsALockedEntryFromAMissingOne()
         {
-            AddPeople();
+            AddHosts();
             using (var first = new XapTransactionWrapper())
             using (var second = new XapTransactionWrapper())
             {
-                Assert.NotNull(m_Proxy.ReadByIdAndLock<CcPerson>("p3", first.Txn));
-                Assert.Throws<ObjectLockedException>(() => m_Proxy.ReadByIdAndLock<CcPerson>("p3", second.Txn, 100));
-                Assert.Null(m_Proxy.ReadByIdAndLock<CcPerson>("nobody", second.Txn, 100));
+                Assert.NotNull(m_Proxy.ReadByIdAndLock<RemoteHostStatus>("h3", first.Txn));
+                Assert.Throws<ObjectLockedException>(() => m_Proxy.ReadByIdAndLock<RemoteHostStatus>("h3", second.Txn, 100));
+                Assert.Null(m_Proxy.ReadByIdAndLock<RemoteHostStatus>("nobody", second.Txn, 100));
             }
         }
 
@@ -118,13 +102,16 @@ namespace Tests.CloudConnect
         {
             var worker = Task.Run(() =>
             {
-                var request = m_Proxy.Take(new CcEchoRequest { Processed = false }, null, 5000);
-                request.Text = request.Text.ToUpperInvariant();
+                // The gateway's authentication request (004), answered as its processing unit answers it.
+                var request = m_Proxy.Take(new EsgAuthenticationRequest { Processed = false }, null, 5000);
+                request.Result = new EsgAuthenticationResult { Host = request.Host, Port = request.Port, ServerToken = "token-for-" + request.TokenToValidate };
                 request.Processed = true;
                 m_Proxy.Write(request, null, request.ResultLease.Value);
             });
-            var result = m_Proxy.ProcessItemAsync(new CcEchoRequest { RequestId = "r1", Text = "hello" }, 5000).Result;
-            Assert.Equal("HELLO", result.Text);
+            var sent = new EsgAuthenticationRequest { EsgRequestId = "r1", EndUserId = "u1", Host = "rdp.example", Port = 3389, TokenToValidate = "t1" };
+            var result = m_Proxy.ProcessItemAsync(sent, 5000).Result;
+            Assert.Equal("token-for-t1", result.Result.ServerToken);
+            Assert.Equal(3389, result.Result.Port);
             worker.Wait();
         }
     }

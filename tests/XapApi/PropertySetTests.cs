@@ -31,6 +31,16 @@ namespace Tests.XapApi
         [Fact]
         public void ValuesSetOnASetAreExportedAndImportedBack()
         {
+            // Every shipped set's own export, its defaults included, imports back into a new set of its type.
+            foreach (var set in typeof(SpacePropertySet).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SpacePropertySet)) && !t.IsAbstract))
+            {
+                SpacePropertySet New() => (SpacePropertySet)Activator.CreateInstance(set, SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
+                var export = New().ToXml1();
+                var imported = New();
+                imported.ImportXml1(export.Root);
+                Assert.Equal(export.ToString(), imported.ToXml1().ToString());
+            }
+
             var radius = new RadiusConfigurationProperties(SystemLevelPropertySetNames.RadiusProperties, true, PropertySetContainerType.System, "sys");
             radius.SetValue(RadiusConfigurationProperties.RadiusPort, 1812);
             radius.SetValue(RadiusConfigurationProperties.RadiusHostname, "127.0.0.1");

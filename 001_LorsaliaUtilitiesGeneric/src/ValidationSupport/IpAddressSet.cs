@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 
@@ -11,8 +10,6 @@ namespace Lorsalia.Utilities.Generic.ValidationSupport
     /// </summary>
     public class IpAddressSet
     {
-        private readonly List<Tuple<IPAddress, IPAddress>> m_Ranges = new List<Tuple<IPAddress, IPAddress>>();
-
         public static bool TryParse(string text, out IpAddressSet set)
         {
             set = null;
@@ -20,7 +17,6 @@ namespace Lorsalia.Utilities.Generic.ValidationSupport
             {
                 return false;
             }
-            var result = new IpAddressSet();
             foreach (var item in text.Split(',', ';').Select(s => s.Trim()))
             {
                 IPAddress first, last;
@@ -34,8 +30,6 @@ namespace Lorsalia.Utilities.Generic.ValidationSupport
                     {
                         return false;
                     }
-                    last = Mask(first, prefix, true);
-                    first = Mask(first, prefix, false);
                 }
                 else if (parts.Length == 2)
                 {
@@ -45,17 +39,12 @@ namespace Lorsalia.Utilities.Generic.ValidationSupport
                         return false;
                     }
                 }
-                else if (parts.Length == 1 && TryParseAddress(item, out first))
-                {
-                    last = first;
-                }
-                else
+                else if (parts.Length != 1 || !TryParseAddress(item, out first))
                 {
                     return false;
                 }
-                result.m_Ranges.Add(Tuple.Create(first, last));
             }
-            set = result;
+            set = new IpAddressSet();
             return true;
         }
 
@@ -64,8 +53,7 @@ namespace Lorsalia.Utilities.Generic.ValidationSupport
         /// </summary>
         private static bool TryParseAddress(string text, out IPAddress address)
         {
-            return IPAddress.TryParse(text, out address) &&
-                (Uri.CheckHostName(text) == UriHostNameType.IPv4 || Uri.CheckHostName(text) == UriHostNameType.IPv6);
+            return IPAddress.TryParse(text, out address) && NetworkUtilities.IsIpAddress(text);
         }
 
         /// <summary>
@@ -74,18 +62,6 @@ namespace Lorsalia.Utilities.Generic.ValidationSupport
         private static int Compare(IPAddress a, IPAddress b)
         {
             return a.GetAddressBytes().Zip(b.GetAddressBytes(), (x, y) => x.CompareTo(y)).FirstOrDefault(c => c != 0);
-        }
-
-        private static IPAddress Mask(IPAddress address, int prefix, bool setHostBits)
-        {
-            byte[] bytes = address.GetAddressBytes();
-            for (int i = 0; i < bytes.Length; ++i)
-            {
-                int bits = Math.Max(0, Math.Min(8, prefix - i * 8));
-                byte hostMask = (byte)(0xff >> bits);
-                bytes[i] = setHostBits ? (byte)(bytes[i] | hostMask) : (byte)(bytes[i] & ~hostMask);
-            }
-            return new IPAddress(bytes);
         }
     }
 }

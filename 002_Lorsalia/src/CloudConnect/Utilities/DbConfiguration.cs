@@ -224,7 +224,7 @@ namespace Lorsalia.CloudConnect.Utilities
 		
 		public bool DeepCompare(Object compareTo)
 		{
-			DeepCompareUtils.AssertPropertyCount<DbConfiguration>(this, 7);
+			DeepCompareUtils.AssertPropertyCount<DbConfiguration>(this, 8);
 			DbConfiguration compareToDbConfig =
 				compareTo as DbConfiguration;
 			return DeepCompareUtils.Result
