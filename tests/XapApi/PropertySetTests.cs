@@ -10,12 +10,13 @@ namespace Tests.XapApi
 {
     public class PropertySetTests
     {
+        private static readonly Type[] s_Sets = typeof(SpacePropertySet).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SpacePropertySet)) && !t.IsAbstract).ToArray();
+
         [Fact]
         public void EverySetLoadsItsShippedDefinitionWithEveryKeyItDeclares()
         {
-            var sets = typeof(SpacePropertySet).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SpacePropertySet)) && !t.IsAbstract).ToList();
-            Assert.Equal(21, sets.Count);
-            foreach (var set in sets)
+            Assert.Equal(21, s_Sets.Length);
+            foreach (var set in s_Sets)
             {
                 var definition = (PropertySetDefinition)set.GetFields(BindingFlags.Static | BindingFlags.NonPublic)
                     .Single(f => f.FieldType == typeof(PropertySetDefinition)).GetValue(null);
@@ -32,7 +33,7 @@ namespace Tests.XapApi
         public void ValuesSetOnASetAreExportedAndImportedBack()
         {
             // Every shipped set's own export, its defaults included, imports back into a new set of its type.
-            foreach (var set in typeof(SpacePropertySet).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SpacePropertySet)) && !t.IsAbstract))
+            foreach (var set in s_Sets)
             {
                 SpacePropertySet New() => (SpacePropertySet)Activator.CreateInstance(set, SystemLevelPropertySetNames.SystemProperties, true, PropertySetContainerType.System, "sys");
                 var export = New().ToXml1();
