@@ -7,6 +7,9 @@ using Xunit;
 namespace Tests.Utilities
 {
     // Processes on host ".": two of the test's own, started through ProcessManager and found through ProcessStatisticsCollection.
+    // Mono reads a listed process's name only when asked, so a process of another test ending meanwhile would throw: run alone.
+    [CollectionDefinition(nameof(ProcessTests), DisableParallelization = true)]
+    [Collection(nameof(ProcessTests))]
     public class ProcessTests
     {
         [Fact]
