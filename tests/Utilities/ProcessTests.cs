@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Lorsalia.Utilities.Generic;
@@ -7,11 +8,18 @@ using Xunit;
 namespace Tests.Utilities
 {
     // Processes on host ".": two of the test's own, started through ProcessManager and found through ProcessStatisticsCollection.
-    // Mono reads a listed process's name only when asked, so a process of another test ending meanwhile would throw: run alone.
-    [CollectionDefinition(nameof(ProcessTests), DisableParallelization = true)]
-    [Collection(nameof(ProcessTests))]
     public class ProcessTests
     {
+        // Mono reads a listed process's name only when asked, so any process on the machine ending meanwhile throws: list again.
+        private static List<ProcessInformation> Find(string spec)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try { return ProcessStatisticsCollection.FindProcesses(new[] { spec }); }
+                catch (AggregateException e) when (attempt < 10 && e.InnerException is InvalidOperationException) { }
+            }
+        }
+
         [Fact]
         public void StartedProcessesAreFoundByNameAndById()
         {
@@ -25,10 +33,10 @@ namespace Tests.Utilities
                 Assert.True(ProcessManager.WaitForProcess(name, TimeSpan.FromSeconds(10), 2));
 
                 // The name is matched without regard to case or a trailing ".exe".
-                var byName = ProcessStatisticsCollection.FindProcesses(new[] { ".:" + name.ToUpper() + ".EXE" });
+                var byName = Find(".:" + name.ToUpper() + ".EXE");
                 Assert.Equal(new[] { first.Id, second.Id }.OrderBy(i => i), byName.Select(p => p.ProcessId).OrderBy(i => i));
 
-                var byId = ProcessStatisticsCollection.FindProcesses(new[] { ".:" + second.Id });
+                var byId = Find(".:" + second.Id);
                 Assert.Equal(name, byId.Single().Name);
             }
             finally
