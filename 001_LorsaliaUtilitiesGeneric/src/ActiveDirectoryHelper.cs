@@ -1302,6 +1302,13 @@ namespace Lorsalia.Utilities.Generic
       {
          get
          {
+            if (Name == null)
+            {
+               using (var rootDse = new DirectoryEntry("LDAP://RootDSE"))
+               {
+                  return "LDAP://" + rootDse.Properties["defaultNamingContext"].Value;
+               }
+            }
             return string.Format("LDAP://{0}/dc={1}", Name,
                ListUtilities.ConcatenateToString(Name.Split('.'), ",dc=", int.MaxValue));
          }
