@@ -116,11 +116,16 @@ namespace Lorsalia.Utilities.Generic
 					}
 					else
 					{
-						// Without forceRediscovery, DS_BACKGROUND_ONLY answers from the locator
-						// cache without network calls, as the flag's own comment states.
+						// Without forceRediscovery, DS_BACKGROUND_ONLY first tries the locator
+						// cache without network calls, as the flag's own comment states. On a miss
+						// the lookup is repeated with normal discovery.
 						flags |= DSGETDCNAME_FLAGS.DS_BACKGROUND_ONLY;
 					}
 					var ret = DsGetDcName(null, domain, 0, controllerParam, flags, out infoPtr);
+					if (ret != 0 && !forceRediscovery)
+					{
+						ret = DsGetDcName(null, domain, 0, controllerParam, flags & ~DSGETDCNAME_FLAGS.DS_BACKGROUND_ONLY, out infoPtr);
+					}
 					if (ret == 0)
 					{
 						info = (DOMAIN_CONTROLLER_INFO)Marshal.PtrToStructure(infoPtr, typeof(DOMAIN_CONTROLLER_INFO));
