@@ -194,7 +194,7 @@ namespace Lorsalia.Utilities.Generic
 						{
 							var propertyDescriptor = "msDS-ResultantPSO";
 							searcher.PropertiesToLoad.Add(propertyDescriptor);
-							var queryResult = searcher.FindAll();
+							using (var queryResult = searcher.FindAll())
 							if (queryResult.Count >= 1 && queryResult[0].Properties[propertyDescriptor].Count > 0)
 							{
 								var dnPso = queryResult[0].Properties[propertyDescriptor][0].ToString();
@@ -217,7 +217,10 @@ namespace Lorsalia.Utilities.Generic
 										// ticks; Math.Abs and division by 10,000,000 give whole
 										// seconds. Example: -36,288,000,000,000 becomes 3,628,800
 										// seconds, which is 42 days.
-										return TimeSpan.FromSeconds(Math.Abs((long)searcherPso.FindAll()[0].Properties[property][0]) / 10000000);
+										using (var resultPso = searcherPso.FindAll())
+										{
+											return TimeSpan.FromSeconds(Math.Abs((long)resultPso[0].Properties[property][0]) / 10000000);
+										}
 									}
 								}
 							}
