@@ -13,7 +13,7 @@ namespace Lorsalia.Utilities.Generic
     {
         /// <summary>
         /// The key includes the password, so different credentials for the same host get separate
-        /// samplers. No code in this class removes entries.
+        /// samplers. An entry is removed when its instance is disposed.
         /// </summary>
         private static ConcurrentDictionary<string, AsyncSystemInfo> s_AsyncInfoCache = new ConcurrentDictionary<string, AsyncSystemInfo>();
         private Thread m_Thread;
@@ -52,7 +52,7 @@ namespace Lorsalia.Utilities.Generic
                 isNew = true;
                 return new AsyncSystemInfo(hostname, username, password, dynamicRefreshRateSec, staticRefreshRateSec, includeRemoteSessionCount, includeIdle, timeoutAction);
             });
-            Debugging.DebugMessage($"Create ReusableAsyncSystemInfo {key} => {isNew}");
+            Debugging.DebugMessage($"Create ReusableAsyncSystemInfo {hostname};{username} => {isNew}");
             // Runs for existing instances too, so each caller's requests are merged in.
             ret.UpdateSettings(dynamicRefreshRateSec, staticRefreshRateSec, includeRemoteSessionCount, includeIdle);
             return ret;
@@ -185,6 +185,8 @@ namespace Lorsalia.Utilities.Generic
                     // The thread is stopped before its handles go.
                     AsyncRefreshThreadStop?.Set();
                     m_Thread?.Join();
+                    foreach (var entry in s_AsyncInfoCache.Where(kv => kv.Value == this).ToList())
+                        s_AsyncInfoCache.TryRemove(entry.Key, out _);
                     m_LogStream?.Dispose();
                     m_LogStream = null;
                     AsyncRefreshThreadStop?.Dispose();
