@@ -164,6 +164,7 @@ namespace Lorsalia.Utilities.Generic
                 if (opts.Any() == false && boolCmd != null)
                 {
                     opts = desc.Options.Where(op => op.OptionType == typeof(bool) && op.OptionName.ToLowerInvariant().StartsWith(boolCmd.ToLowerInvariant(), false, CultureInfo.InvariantCulture)).ToList();
+                    cmd = boolCmd;
                 }
 
                 // Several prefix matches are narrowed to exact, case-insensitive name equality;
@@ -174,7 +175,7 @@ namespace Lorsalia.Utilities.Generic
                     // we got more than one match, so we try to select only ones that match exactly.  This is needed for commands
                     // where we may have /T and /Template
 
-                    opts = desc.Options.Where(op => op.OptionName != null && StringUtilities.EqualsInvariantIgnoreCase(op.OptionName, cmd)).ToList();
+                    opts = opts.Where(op => op.OptionName != null && StringUtilities.EqualsInvariantIgnoreCase(op.OptionName, cmd)).ToList();
                     if (!opts.Any())
                     {
                         errorHander(string.Format("Ambiguous option: '{0}'", args[i]));
