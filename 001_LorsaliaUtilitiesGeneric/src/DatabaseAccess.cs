@@ -895,8 +895,8 @@ namespace Lorsalia.Utilities.Generic
         }
 
         /// <summary>
-        /// Any block containing ":r" is treated as an include. Because "$" without Multiline means
-        /// the end of the trimmed block, the ":r path" directive must be on the block's last line.
+        /// Any block containing ":r" is treated as an include, and each ":r path" line in it is run
+        /// in order.
         /// Text up to and including "$(SCRIPT_DIR)" is replaced by scriptDirectory. A path that
         /// does not exist as given is then tried relative to scriptDirectory. Nested includes keep
         /// the outer scriptDirectory.
@@ -908,26 +908,28 @@ namespace Lorsalia.Utilities.Generic
                 return;
             if (cmd.Contains(":r"))
             {
-                Match m2 = Regex.Match(cmd, @":r (.*)$");
-                if (m2.Success)
+                var matches = Regex.Matches(cmd, @":r (.*)$", RegexOptions.Multiline);
+                if (matches.Count > 0)
                 {
-                    string bn = m2.Groups[1].Value;
-                    bn = bn.Trim();
-                    bn = Regex.Replace(bn, "^.*[$][(]SCRIPT_DIR[)]", scriptDirectory);
-                    if (!File.Exists(bn) && !string.IsNullOrEmpty(scriptDirectory))
+                    foreach (Match m2 in matches)
                     {
-                        bn = Path.Combine(scriptDirectory, bn);
-                    }
-                    Debugging.AlwaysAssert(UtilityError.CannotFindIncludeScript, File.Exists(bn), bn);
-                    using (TextReader tr = new StreamReader(bn))
-                    {
-                        ExecuteScript(tr, scriptDirectory);
+                        string bn = m2.Groups[1].Value;
+                        bn = bn.Trim();
+                        bn = Regex.Replace(bn, "^.*[$][(]SCRIPT_DIR[)]", scriptDirectory ?? "");
+                        if (!File.Exists(bn) && !string.IsNullOrEmpty(scriptDirectory))
+                        {
+                            bn = Path.Combine(scriptDirectory, bn);
+                        }
+                        Debugging.AlwaysAssert(UtilityError.CannotFindIncludeScript, File.Exists(bn), bn);
+                        using (TextReader tr = new StreamReader(bn))
+                        {
+                            ExecuteScript(tr, scriptDirectory);
+                        }
                     }
                 }
                 else
                 {
-                    // A block that mentions ":r" but has no ":r <path>" at its end always fails
-                    // this assertion.
+                    // A block that mentions ":r" but has no ":r <path>" always fails this assertion.
                     Debugging.AlwaysAssert(UtilityError.CannotParseFilenameCommand, false);
                 }
             }
