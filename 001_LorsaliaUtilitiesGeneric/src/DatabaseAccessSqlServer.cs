@@ -134,14 +134,14 @@ namespace Lorsalia.Utilities.Generic
                 {
                     // Single-user mode with rollback immediate disconnects other sessions so the
                     // drop can proceed.
-                    masterDb.ExecuteNonQuery("alter database [{0:s}] set single_user with rollback immediate", dbName);
+                    masterDb.ExecuteNonQuery("alter database [{0:s}] set single_user with rollback immediate", EscapeSqlIdentifier(dbName));
                 }
                 if ((options & DbCreateOptions.DeleteExisting) != 0)
                 {
-                    masterDb.ExecuteNonQuery("drop database [{0:s}]", dbName);
+                    masterDb.ExecuteNonQuery("drop database [{0:s}]", EscapeSqlIdentifier(dbName));
                 }
             }
-            masterDb.ExecuteNonQuery("create database [{0:s}]", dbName);
+            masterDb.ExecuteNonQuery("create database [{0:s}]", EscapeSqlIdentifier(dbName));
         }
 
         public static void DropDatabase(string dbHost, string dbName, DbCreateOptions options)
@@ -152,11 +152,11 @@ namespace Lorsalia.Utilities.Generic
                 SqlConnection.ClearAllPools();
                 if ((options & DbCreateOptions.DropUsers) != 0)
                 {
-                    masterDb.ExecuteNonQuery("alter database [{0:s}] set single_user with rollback immediate", dbName);
+                    masterDb.ExecuteNonQuery("alter database [{0:s}] set single_user with rollback immediate", EscapeSqlIdentifier(dbName));
                 }
                 if ((options & DbCreateOptions.DeleteExisting) != 0)
                 {
-                    masterDb.ExecuteNonQuery("drop database [{0:s}]", dbName);
+                    masterDb.ExecuteNonQuery("drop database [{0:s}]", EscapeSqlIdentifier(dbName));
                 }
                 // The drop may not be visible at once, so this polls up to 15 seconds until the
                 // database is reported gone.
