@@ -267,25 +267,28 @@ namespace Lorsalia.Utilities.Generic
                 // SQL is not executed.
                 if (cmd.Contains(":r"))
                 {
-                    var m = Regex.Match(cmd, @":r (.*)$");
-                    if (m.Success)
+                    var matches = Regex.Matches(cmd, @":r (.*)$", RegexOptions.Multiline);
+                    if (matches.Count > 0)
                     {
-                        string filename = m.Groups[1].Value;
-                        filename = filename.Trim();
-                        // $(SCRIPT_DIR), and anything before it, is replaced by the directory of
-                        // the top-level script. Relative paths are then resolved against that
-                        // directory.
-                        filename = Regex.Replace(filename, @"^.*[$][(]SCRIPT_DIR[)]", scriptDirectory);
-                        if (!File.Exists(filename) && !string.IsNullOrEmpty(scriptDirectory))
+                        foreach (Match m in matches)
                         {
-                            filename = Path.Combine(scriptDirectory, filename);
-                        }
-                        Debugging.AlwaysAssert(UtilityError.CannotFindIncludeScript, File.Exists(filename), filename);
-                        using (TextReader reader2 = new StreamReader(filename))
-                        {
-                            // Included files resolve their own includes against the same top-level
-                            // directory, not their own folder.
-                            ExecuteScript(connection, reader2, scriptDirectory);
+                            string filename = m.Groups[1].Value;
+                            filename = filename.Trim();
+                            // $(SCRIPT_DIR), and anything before it, is replaced by the directory of
+                            // the top-level script. Relative paths are then resolved against that
+                            // directory.
+                            filename = Regex.Replace(filename, @"^.*[$][(]SCRIPT_DIR[)]", scriptDirectory ?? "");
+                            if (!File.Exists(filename) && !string.IsNullOrEmpty(scriptDirectory))
+                            {
+                                filename = Path.Combine(scriptDirectory, filename);
+                            }
+                            Debugging.AlwaysAssert(UtilityError.CannotFindIncludeScript, File.Exists(filename), filename);
+                            using (TextReader reader2 = new StreamReader(filename))
+                            {
+                                // Included files resolve their own includes against the same top-level
+                                // directory, not their own folder.
+                                ExecuteScript(connection, reader2, scriptDirectory);
+                            }
                         }
                     }
                     else
