@@ -973,13 +973,22 @@ namespace Lorsalia.Utilities.Generic
         {
             using (var stream = new MemoryStream(Convert.FromBase64String(input)))
             using (var bitmap = new Bitmap(stream))
-                return Icon.FromHandle(bitmap.GetHicon());
+            {
+                IntPtr hIcon = bitmap.GetHicon();
+                using (Icon temp = Icon.FromHandle(hIcon))
+                {
+                    var res = (Icon)temp.Clone();
+                    User32.DestroyIcon(hIcon);
+                    return res;
+                }
+            }
         }
 
         public static Image StringToImage(string input)
         {
             using (Stream stream = new MemoryStream(System.Convert.FromBase64String(input)))
-                return new Bitmap(stream);
+            using (var bitmap = new Bitmap(stream))
+                return new Bitmap(bitmap);
         }
 
         public static bool CheckFileMinimalVersion(string path, Version minimalVersion)
