@@ -43,8 +43,8 @@ namespace Lorsalia.Utilities.Generic
                 hostName = Environment.MachineName;
             }
 
-            hostName = NetworkUtilities.DnsGetHostEntry(hostName, throwException).HostName;
-            hostName = hostName.ToLowerInvariant();
+            hostName = NetworkUtilities.DnsGetHostEntry(hostName, throwException)?.HostName;
+            hostName = hostName?.ToLowerInvariant();
 
             return hostName;
         }
@@ -164,6 +164,11 @@ namespace Lorsalia.Utilities.Generic
         public static string GetIpAddress2(string hostname, bool throwException = true)
         {
             hostname = NetworkUtilities.CanonicalizeHostName(hostname, throwException);
+            if (hostname == null)
+            {
+                return null;
+            }
+
             using (Ping pingSender = new Ping())
             {
                 PingReply reply = pingSender.Send(hostname);
@@ -208,6 +213,10 @@ namespace Lorsalia.Utilities.Generic
             }
 
             hostname = NetworkUtilities.CanonicalizeHostName(hostname, throwException);
+            if (hostname == null)
+            {
+                return null;
+            }
 
             // Use the default Dns configuration. 
             IPHostEntry entry = NetworkUtilities.DnsGetHostEntry(hostname, throwException);
@@ -1545,7 +1554,16 @@ namespace Lorsalia.Utilities.Generic
 
             // A default port of 1 lets input without a port pass the range check. An explicit port
             // must be 1 to 65535: "srv:99999" parses but is rejected.
-            NetworkUtilities.ParseHostAndPort(hostOrIpWithOptionalPort, 1, out var hostOrIp, out var port);
+            string hostOrIp;
+            int port;
+            try
+            {
+                NetworkUtilities.ParseHostAndPort(hostOrIpWithOptionalPort, 1, out hostOrIp, out port);
+            }
+            catch (OverflowException)
+            {
+                return false;
+            }
 
             return Uri.CheckHostName(hostOrIp) != UriHostNameType.Unknown && port > 0 && port <= 0xFFFF;
         }
