@@ -29,6 +29,8 @@ namespace Lorsalia.Utilities.Generic
         private List<Process> m_Processes;
         private Process m_LastStringProcess;
         private Handle m_JobCompletionPortHandle;
+        private readonly object m_WaitLock = new object();
+        private bool m_ZeroProcessReported;
 
         #endregion Private Members
 
@@ -155,51 +157,67 @@ namespace Lorsalia.Utilities.Generic
         /// </summary>
         public bool WaitForAllProcessesToExit(TimeSpan? timeToWait = null)
         {
-            // The completion port is created and tied to the job once, on the first call. Later
-            // calls reuse it.
-            if (m_JobCompletionPortHandle == null)
-            {
-                IntPtr completionPortHandle = NativeMethods.CreateIoCompletionPort(Handle.INVALID_HANDLE_VALUE, IntPtr.Zero, UIntPtr.Zero, 1);
-                Debugging.AlwaysAssert(UtilityError.CouldNotOpenCompletionPort, completionPortHandle != IntPtr.Zero);
-
-                m_JobCompletionPortHandle = new Handle(completionPortHandle);
-
-                var joacp = new NativeMethods.JOBOBJECT_ASSOCIATE_COMPLETION_PORT();
-                joacp.CompletionKey = m_JobHandle.IntPtr;
-                joacp.CompletionPort = m_JobCompletionPortHandle.IntPtr;
-
-                if (!NativeMethods.SetInformationJobObject(m_JobHandle.IntPtr, JobObjectInfoClass.JobObjectAssociateCompletionPortInformation,
-                    ref joacp, Marshal.SizeOf(joacp)))
-                {
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
-                }
-            }
-
-            // A null timeout becomes -1, which as a uint is INFINITE. A timeout of 5 seconds
-            // becomes 5000.
-            var timeOut = (uint)(timeToWait.HasValue ? (int)(uint)timeToWait.Value.TotalMilliseconds : -1 /* Infinite */);
             var stopwatch = Stopwatch.StartNew();
+            if (!Monitor.TryEnter(m_WaitLock, timeToWait ?? Timeout.InfiniteTimeSpan))
+                return false;
 
-            while (NativeMethods.GetQueuedCompletionStatus(m_JobCompletionPortHandle.IntPtr, out var numberBytes, out var completionKey, out var pOverlapped, timeOut))
+            try
             {
-                // The port also delivers other job messages, such as new or exited processes. Only
-                // the message for zero active processes ends the wait.
-                if (numberBytes == NativeMethods.JOB_OBJECT_MSG_ACTIVE_PROCESS_ZERO)
+                if (m_ZeroProcessReported && GetProcessIds().Count == 0)
                     return true;
 
-                if (timeToWait.HasValue)
+                // The completion port is created and tied to the job once, on the first call. Later
+                // calls reuse it.
+                if (m_JobCompletionPortHandle == null)
                 {
-                    // After each non-final message, the remaining budget is recomputed from the
-                    // stopwatch. This keeps the total wait close to timeToWait.
-                    var newTimeOut = (timeToWait.Value - stopwatch.Elapsed).TotalMilliseconds;
-                    if (newTimeOut <= 0)
-                        return false;
+                    IntPtr completionPortHandle = NativeMethods.CreateIoCompletionPort(Handle.INVALID_HANDLE_VALUE, IntPtr.Zero, UIntPtr.Zero, 1);
+                    Debugging.AlwaysAssert(UtilityError.CouldNotOpenCompletionPort, completionPortHandle != IntPtr.Zero);
 
-                    timeOut = (uint)newTimeOut;
+                    m_JobCompletionPortHandle = new Handle(completionPortHandle);
+
+                    var joacp = new NativeMethods.JOBOBJECT_ASSOCIATE_COMPLETION_PORT();
+                    joacp.CompletionKey = m_JobHandle.IntPtr;
+                    joacp.CompletionPort = m_JobCompletionPortHandle.IntPtr;
+
+                    if (!NativeMethods.SetInformationJobObject(m_JobHandle.IntPtr, JobObjectInfoClass.JobObjectAssociateCompletionPortInformation,
+                        ref joacp, Marshal.SizeOf(joacp)))
+                    {
+                        throw new Win32Exception(Marshal.GetLastWin32Error());
+                    }
                 }
-            }
 
-            return false;
+                // A null timeout becomes -1, which as a uint is INFINITE. A timeout of 5 seconds
+                // becomes 5000.
+                var timeOut = (uint)(timeToWait.HasValue ? (int)(uint)timeToWait.Value.TotalMilliseconds : -1 /* Infinite */);
+
+                while (NativeMethods.GetQueuedCompletionStatus(m_JobCompletionPortHandle.IntPtr, out var numberBytes, out var completionKey, out var pOverlapped, timeOut))
+                {
+                    // The port also delivers other job messages, such as new or exited processes. Only
+                    // the message for zero active processes ends the wait.
+                    if (numberBytes == NativeMethods.JOB_OBJECT_MSG_ACTIVE_PROCESS_ZERO)
+                    {
+                        m_ZeroProcessReported = true;
+                        return true;
+                    }
+
+                    if (timeToWait.HasValue)
+                    {
+                        // After each non-final message, the remaining budget is recomputed from the
+                        // stopwatch. This keeps the total wait close to timeToWait.
+                        var newTimeOut = (timeToWait.Value - stopwatch.Elapsed).TotalMilliseconds;
+                        if (newTimeOut <= 0)
+                            return false;
+
+                        timeOut = (uint)newTimeOut;
+                    }
+                }
+
+                return false;
+            }
+            finally
+            {
+                Monitor.Exit(m_WaitLock);
+            }
         }
 
 
