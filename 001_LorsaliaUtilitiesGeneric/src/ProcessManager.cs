@@ -107,7 +107,7 @@ namespace Lorsalia.Utilities.Generic
             Environment.SetEnvironmentVariable("PSModulePath", null);
 
             return Run(@"C:\Windows\System32\WindowsPowerShell\v1.0\powershell.exe",
-                string.Format("-ExecutionPolicy Unrestricted -Noninteractive -File \"" + scriptFile + "\" " + paramString), stdout, stderr);
+                "-ExecutionPolicy Unrestricted -Noninteractive -File \"" + scriptFile + "\" " + paramString, stdout, stderr);
         }
 
         #endregion 
