@@ -433,7 +433,7 @@ namespace Lorsalia.Utilities.Generic
                 {
                     int timeout = (int)sockTimeoutSeconds * 1000;
                     UdpMessaging.SetTimeout(timeout);
-                    UdpMessaging.Connect(iPHostEntry.HostName, port);
+                    UdpMessaging.Connect(iPHostEntry.HostName, (port == 0) ? (ushort)1812 : port);
                     byte[] message = { 1, 2, 3, 4 };
                     int length = message.Length;
                     UdpMessaging.Send(message, length);
