@@ -160,8 +160,7 @@ namespace Lorsalia.Utilities.Generic
         }
 
         /// <summary>
-        /// With recursive set, nested types at any depth are also tested, not just the top-level
-        /// types returned by GetTypes.
+        /// GetTypes already lists nested types, so those that recursive adds again are kept once.
         /// </summary>
         public static Type[] ClassesWithCustomAttribute(Assembly assm, Type attributeType, bool recursive = false, bool inherit = true)
         {
@@ -175,7 +174,7 @@ namespace Lorsalia.Utilities.Generic
                 }
             }
 
-            return allTypes.Where(t => t.GetCustomAttributes(attributeType, inherit).Any()).ToArray();
+            return allTypes.Distinct().Where(t => t.GetCustomAttributes(attributeType, inherit).Any()).ToArray();
         }
 
         /// <summary>
