@@ -113,6 +113,10 @@ namespace Lorsalia.Utilities.Generic {
                     }
                 } finally {
                     if(monitorTask != null) {
+                        m_CancellationSource?.Cancel();
+                        try {
+                            monitorTask.Wait();
+                        } catch { }
                         monitorTask.Dispose();
                     }
                     simTasks.ForEach(t => t.Dispose());
@@ -260,8 +264,10 @@ namespace Lorsalia.Utilities.Generic {
                         Out.WriteLine("Show all queues");
                         List<ISimulationEvent> allEvents = new List<ISimulationEvent>();
                         foreach(var sim in AllSimulations!) {
-                            foreach(var queue in sim.m_Events.Values.ToArray()) {
-                                allEvents.AddRange(queue);
+                            lock(sim.m_Events) {
+                                foreach(var queue in sim.m_Events.Values.ToArray()) {
+                                    allEvents.AddRange(queue);
+                                }
                             }
                         }
                         Out.WriteLine("At {0} have {1:N0}",Provider.UtcNow,allEvents.Count());
@@ -300,11 +306,13 @@ namespace Lorsalia.Utilities.Generic {
         }
         internal bool AddEvent(ISimulationEvent ev) {
             if(ev.EventTime != DateTime.MinValue) {
-                if(!m_Events.TryGetValue(ev.EventTime,out var queue)) {
-                    queue = new Queue<ISimulationEvent>();
-                    m_Events.Add(ev.EventTime,queue);
+                lock(m_Events) {
+                    if(!m_Events.TryGetValue(ev.EventTime,out var queue)) {
+                        queue = new Queue<ISimulationEvent>();
+                        m_Events.Add(ev.EventTime,queue);
+                    }
+                    queue.Enqueue(ev);
                 }
-                queue.Enqueue(ev);
                 return true;
             }
             return false;
@@ -316,12 +324,14 @@ namespace Lorsalia.Utilities.Generic {
             }
         }
         ISimulationEvent PopEvent() {
-            var nextEventBlock = m_Events.First();
-            var nextEvent = nextEventBlock.Value.Dequeue();
-            if(nextEventBlock.Value.Count == 0) {
-                m_Events.Remove(nextEventBlock.Key);
+            lock(m_Events) {
+                var nextEventBlock = m_Events.First();
+                var nextEvent = nextEventBlock.Value.Dequeue();
+                if(nextEventBlock.Value.Count == 0) {
+                    m_Events.Remove(nextEventBlock.Key);
+                }
+                return nextEvent;
             }
-            return nextEvent;
         }
         /// <summary>
         /// Simulation 
@@ -367,7 +377,7 @@ namespace Lorsalia.Utilities.Generic {
                 int numAdd = 0;
                 IEnumerable<ISimulationEvent>? newEvents = null;
                 try {
-                    newEvents = thisEvent.Simulate();
+                    newEvents = thisEvent.Simulate()?.ToList();
                     numIterations++;
                 } catch(Exception ex) {
                     m_Manager.HandleException(thisEvent,ex);
