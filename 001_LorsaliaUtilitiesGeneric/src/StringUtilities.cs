@@ -1002,7 +1002,7 @@ namespace Lorsalia.Utilities.Generic
 
 				i = commaPos + 1; //Skip the comma.
 				//Strings must be within quotes.
-				if (attributeValue[0] == '"')
+				if (attributeValue.Length > 0 && attributeValue[0] == '"')
 				{
 					attributeValue = attributeValue.Substring(1, attributeValue.Length - 2);
 				}
@@ -1101,11 +1101,10 @@ namespace Lorsalia.Utilities.Generic
 			return !values.Any(v =>
 			{
 				bool isInt = int.TryParse(v, out _);
-				bool isHex = v.StartsWith("0x") && int.TryParse(v.TrimStart(_trim_hex), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out _);
+				bool isHex = v.StartsWith("0x") && int.TryParse(v.Substring(2), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out _);
 				return !isInt && !isHex;
 			});
 		}
-		private static readonly char[] _trim_hex = new char[] { '0', 'x' };
 		#endregion
 
 		#endregion
