@@ -23,9 +23,10 @@ namespace System.Net.Radius
         public byte[] Receive(ref IPEndPoint remoteEP)
         {
             // Poll takes microseconds
-            Client.Poll(m_SocketTimeoutMs * 1000, SelectMode.SelectRead);
+            if (!Client.Poll(m_SocketTimeoutMs * 1000, SelectMode.SelectRead))
+                throw new SocketException((int)SocketError.TimedOut);
             Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, m_SocketTimeoutMs);
-            Byte[] buff = new byte[Client.Available];
+            Byte[] buff = new byte[65536];
             EndPoint tmpep = new IPEndPoint(IPAddress.Any, 0);
             int len = Client.ReceiveFrom(buff, ref tmpep);
             // only use the length we got
