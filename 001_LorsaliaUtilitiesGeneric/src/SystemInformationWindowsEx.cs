@@ -654,7 +654,7 @@ namespace Lorsalia.Utilities.Generic
             {
                 GetNetworkAddresses(scope);
 
-                if (OSVersion.IsWindows8orUP())
+                if (OSVersion != null && OSVersion.IsWindows8orUP())
                 {
                     //http://forum.sysinternals.com/q-wmic-desc-data_topic38492.html
                     //http://sourceforge.net/p/wmiexplorer/wiki/Getting%%20list%%20of%%20network%%20adapters/
