@@ -29,7 +29,14 @@ namespace Lorsalia.Utilities.Generic
             set { m_Base = value.ToUniversalTime(); m_BaseRealTime = DateTime.UtcNow; }
         }
 
-        public double Multiplier { get; set; }
+        private double m_Multiplier;
+
+        public double Multiplier
+        {
+            get { return m_Multiplier; }
+            // Rebase at the current virtual time so only time after the change runs at the new rate.
+            set { Base = UtcNow; m_Multiplier = value; }
+        }
 
         public DateTime NowLocal 
         {
