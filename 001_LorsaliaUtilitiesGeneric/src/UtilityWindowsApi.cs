@@ -21,11 +21,11 @@ namespace Lorsalia.Utilities.Generic
     /// </summary>
     public struct QUOTA_LIMITS
     {
-        UInt32 PagedPoolLimit;
-        UInt32 NonPagedPoolLimit;
-        UInt32 MinimumWorkingSetSize;
-        UInt32 MaximumWorkingSetSize;
-        UInt32 PagefileLimit;
+        UIntPtr PagedPoolLimit;
+        UIntPtr NonPagedPoolLimit;
+        UIntPtr MinimumWorkingSetSize;
+        UIntPtr MaximumWorkingSetSize;
+        UIntPtr PagefileLimit;
         Int64 TimeLimit;
     }
 
