@@ -559,10 +559,11 @@ namespace Lorsalia.Utilities.Generic
         /// <returns>List value</returns>
         public override object Parse(string value)
         {
-            // Split keeps empty entries, so an empty input string yields one item parsed from "",
-            // which fails for int and bool lists and gives a one-element list for strings. Inner
-            // Parse exceptions propagate.
+            // An empty input string yields an empty list; otherwise Split keeps empty entries.
+            // Inner Parse exceptions propagate.
             var list = (IList)ConstructDefaultValue();
+            if (value.Length == 0)
+                return list;
             foreach (var item in value.Split(new string[] { m_ItemSeparator }, StringSplitOptions.None))
                 list.Add(InnerType.Parse(item));
             return list;
@@ -576,7 +577,7 @@ namespace Lorsalia.Utilities.Generic
         public override string Render(object value)
         {
             // Separator is written only between items, e.g. [1, 2, 3] renders as "1,2,3"; an empty
-            // list renders as "", which Parse does not read back as empty.
+            // list renders as "", which Parse reads back as empty.
             bool first = true;
             StringBuilder sb = new StringBuilder();
             foreach (var val in (IList)value)
