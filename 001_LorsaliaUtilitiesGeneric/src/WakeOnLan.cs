@@ -62,6 +62,7 @@ namespace Lorsalia.Utilities.Generic
 
             using (var client = new UdpClient(broadcastAddress.AddressFamily))
             {
+                client.EnableBroadcast = true;
                 client.Send(datagram, datagram.Length, endpoint);
             }
         }
