@@ -77,7 +77,7 @@ namespace Lorsalia.CloudConnect.Utilities
 
         public static string ConnectionBrokerTool
         {
-            get { return FindFileInDeployment(@"MegaConnectUtilityComponent\ConnectionBrokerTool\bin\x64\Debug\ConnectionBrokerTool.exe"); }
+            get { return FindFileInDeployment(@"MegaConnectUtilityComponent\ConnectionBrokerTool\bin\x64\${Config}\ConnectionBrokerTool.exe"); }
         }
         public static TranslationDatabase GetTranslationDatabase(TranslationDatabase tdb = null)
         {
