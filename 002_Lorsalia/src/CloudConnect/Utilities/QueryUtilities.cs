@@ -277,8 +277,7 @@ namespace Lorsalia.CloudConnect.Utilities
 
     private void InternalAddLikeOrConstraint( string field1, string valueLike1, string field2, string valueLike2, string field3, string valueLike3, string field4, string valueLike4 )
     {
-      // The fourth value is not checked for blanks, and the fourth field uses "like" rather than
-      // "rlike".
+      // The fourth value is not checked for blanks.
       if( !StringUtilities.IsNullOrWhiteSpace( valueLike1 ) && !StringUtilities.IsNullOrWhiteSpace( valueLike2 ) && !StringUtilities.IsNullOrWhiteSpace( valueLike3 ) )
       {
         if( m_QueryString.Length != 0 )
@@ -286,7 +285,7 @@ namespace Lorsalia.CloudConnect.Utilities
           m_QueryString.Append( " and " );
         }
 
-        string constraint = String.Format( "(" + field1 + " rlike ? or " + field2 + " rlike ? or " + field3 + " rlike ? or " + field4 + " like ?)" );
+        string constraint = String.Format( "(" + field1 + " rlike ? or " + field2 + " rlike ? or " + field3 + " rlike ? or " + field4 + " rlike ?)" );
         m_QueryString.Append( constraint );
 
         //Escaping with '\\' doesn't seem to work. Note that the non-existing ESCAPE character doesn't exist works a lot faster
