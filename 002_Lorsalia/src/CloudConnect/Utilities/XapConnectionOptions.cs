@@ -64,8 +64,8 @@ namespace Lorsalia.CloudConnect.Utilities
 
 
 		static ConcurrentDictionary<string, ISpaceProxy> sm_ProxyCache = new ConcurrentDictionary<string, ISpaceProxy>();
-		static ConcurrentDictionary<string, object> sm_ExecutorCache = new ConcurrentDictionary<string, object>();
-		static ConcurrentDictionary<Type, object> sm_BroadcastExecutorCache = new ConcurrentDictionary<Type, object>();
+		static ConcurrentDictionary<Tuple<string, ISpaceProxy>, object> sm_ExecutorCache = new ConcurrentDictionary<Tuple<string, ISpaceProxy>, object>();
+		static ConcurrentDictionary<Tuple<Type, ISpaceProxy>, object> sm_BroadcastExecutorCache = new ConcurrentDictionary<Tuple<Type, ISpaceProxy>, object>();
 
 		public static void ClearCaches()
 		{
@@ -81,14 +81,14 @@ namespace Lorsalia.CloudConnect.Utilities
 
 		public static T GetExecutor<T>(ISpaceProxy proxy, TimeSpan timeout = default(TimeSpan))
 		{
-			// Cache key is the type name plus timeout ticks, not the proxy, so a second proxy for
-			// another space gets the executor built on the first one.
-			var k = typeof(T).Name;
+			// Cache key is the full type name plus timeout ticks, paired with the proxy, so each
+			// space gets its own executor.
+			var k = typeof(T).AssemblyQualifiedName;
 			if (timeout != default(TimeSpan))
 			{
 				k += timeout.Ticks.ToString();
 			}
-			return (T)sm_ExecutorCache.GetOrAdd(k, 
+			return (T)sm_ExecutorCache.GetOrAdd(Tuple.Create(k, proxy), 
 				(k1) =>
 					{
 						var proxyBuilder = new ExecutorRemotingProxyBuilder<T>(proxy);
@@ -105,9 +105,9 @@ namespace Lorsalia.CloudConnect.Utilities
 
 		public static T GetBroadcastExecutor<T>(ISpaceProxy proxy)
 		{
-			// Keyed by type only; the first proxy passed wins for the process lifetime until
+			// Keyed by type and proxy; entries last for the process lifetime until
 			// ClearCaches.
-			return (T)sm_BroadcastExecutorCache.GetOrAdd(typeof (T),
+			return (T)sm_BroadcastExecutorCache.GetOrAdd(Tuple.Create(typeof (T), proxy),
 				(k) => (object)new ExecutorBroadcastRemotingProxyBuilder<T>(proxy).CreateProxy()
 			);
 		}
