@@ -34,8 +34,8 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         }
 
         /// <summary>
-        /// The property count asserted here is 6, but RoleName and RoleDescription are not
-        /// compared. Two roles that differ only in name or description count as equal.
+        /// The property count asserted here is 6. RoleName and RoleDescription are compared
+        /// along with the id, rules and roles.
         /// </summary>
         public bool DeepCompare(object _compareTo)
         {
@@ -47,6 +47,8 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
                  && DeepCompareUtils.DeepCompare(AdRules, compareTo.AdRules)
                  && Roles == compareTo.Roles
                  && LoginRoleInfoId == compareTo.LoginRoleInfoId
+                 && RoleName == compareTo.RoleName
+                 && RoleDescription == compareTo.RoleDescription
                  ));
         }
 
