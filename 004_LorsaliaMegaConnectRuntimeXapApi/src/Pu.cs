@@ -64,6 +64,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         public static string[] RequiredProjections = new string[] {
             nameof(Host),
             nameof(HostOsType),
+            nameof(Status),
             nameof(RemoteSessionProject.LaunchInfos),
             nameof(RemoteSessionProject.RemoteHostId),
             nameof(RemoteSessionProject.EndUserSessionId),
