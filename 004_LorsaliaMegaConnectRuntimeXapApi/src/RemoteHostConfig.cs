@@ -260,8 +260,9 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         public bool SupportsAppLaunch => ConfigProperties != null &&
                                          (ConfigProperties.GetValue<HostOsType>(RemoteHostConfigurationProperties.HostOsType) ==
                                           HostOsType.Windows ||
+                                          (!string.IsNullOrEmpty(ConfigProperties.GetValue<string>(RemoteHostConfigurationProperties.BuildVersion)) &&
                                           new Version(ConfigProperties.GetValue<string>(RemoteHostConfigurationProperties.BuildVersion)) >=
-                                          LINUX_RA_SUPPORTS_APP_LAUNCH);
+                                          LINUX_RA_SUPPORTS_APP_LAUNCH));
 
         /// <summary>
         /// Same shape as SupportsAppLaunch, but with the later Linux threshold of 8.2.0.0.
@@ -270,8 +271,9 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         public bool SupportsLongCmdLine => ConfigProperties != null &&
                                          (ConfigProperties.GetValue<HostOsType>(RemoteHostConfigurationProperties.HostOsType) ==
                                           HostOsType.Windows ||
+                                          (!string.IsNullOrEmpty(ConfigProperties.GetValue<string>(RemoteHostConfigurationProperties.BuildVersion)) &&
                                           new Version(ConfigProperties.GetValue<string>(RemoteHostConfigurationProperties.BuildVersion)) >=
-                                          LINUX_RA_SUPPORTS_LONG_ARGS);
+                                          LINUX_RA_SUPPORTS_LONG_ARGS));
     }
 
     /// <summary>
