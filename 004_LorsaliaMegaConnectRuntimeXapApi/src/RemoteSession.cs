@@ -121,7 +121,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
     public virtual string DisplayName { get { return DisplayProperties == null ? (string)null : DisplayProperties.GetValue<string>(AppDisplayProperties.DisplayName); } }
 
     [SpaceIndex(Type = SpaceIndexType.Extended)]
-    public string DisplayNameLC { get { return DisplayProperties == null ? (string)null : DisplayProperties.GetValue<string>(AppDisplayProperties.DisplayName).ToLower(); } }
+    public string DisplayNameLC { get { return DisplayName == null ? (string)null : DisplayName.ToLower(); } }
 
 
     public virtual bool? IsReadyForChanges { get; set; }
@@ -393,9 +393,8 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
       // Custom and two nulls.
       bindingGroupType = BindingGroupType.Custom;
 
-      // The lazy groups stop at the first quote they reach, and the escapes added by
-      // BuildActiveDirectoryRule are not undone here. So a name containing an escaped quote either
-      // fails to match or comes back different from what was passed in.
+      // The last group runs to the quote before the closing parenthesis, and the escapes added by
+      // BuildActiveDirectoryRule are undone on the name below.
       var match = System.Text.RegularExpressions.Regex.Match(adRule, @"^\s*AdRule\s*[(]\s*'(.*?)'\s*,\s*'(.*?)'\s*,\s*'(.*?)'\s*[)]\s*$");
       if (!match.Success)
         return false;
@@ -409,7 +408,7 @@ namespace Lorsalia.MegaConnect.Runtime.XapApi
         return false;
 
       activeDirectoryDomain = match.Groups[2].Value.EmptyAsNull();
-      adObjectName = match.Groups[3].Value.EmptyAsNull();
+      adObjectName = System.Text.RegularExpressions.Regex.Replace(match.Groups[3].Value, @"\\(['\\])", "$1").EmptyAsNull();
       bindingGroupType = bgType;
       return true;
     }
