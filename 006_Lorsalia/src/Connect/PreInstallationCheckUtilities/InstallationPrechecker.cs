@@ -1214,9 +1214,18 @@ namespace Lorsalia.Connect.PreInstallationCheckUtilities
 
                     // The directory tests run inside the installed service under its configured
                     // account, so they are skipped when the service did not start.
-                    if (ActiveDirectoryCheck && m_ServiceProperlyConfigured)
+                    if (ServiceCheck && ActiveDirectoryCheck && m_ServiceProperlyConfigured)
                     {
-                        res.Root.Add(this.RunActiveDirectorytestViaPipe());
+                        XElement adResults = null;
+                        XElement pipeSet = CreateTestDataSet("ActiveDirectoryPipe");
+                        if (RunTest(pipeSet, "ContactCheckerService", td => adResults = this.RunActiveDirectorytestViaPipe()))
+                        {
+                            res.Root.Add(adResults);
+                        }
+                        else
+                        {
+                            res.Root.Add(pipeSet);
+                        }
                     }
                     if (DbPerformCheck)
                     {
