@@ -53,6 +53,11 @@ namespace Tests.Data
                 File.WriteAllText(Path.Combine(dir, "bad.sql"), "insert into t values (4)\nGO\n:r missing.sql\n");
                 var ex = Assert.Throws<TranslationException>(() => db.ExecuteScript(Path.Combine(dir, "bad.sql")));
                 Assert.Equal("UtilityError.CannotFindIncludeScript", ex.TranslatableMessage.LogMessageDescriptorName);
+
+                // Each include of a block runs, also through the reader-only overload.
+                var inc = ":r " + Path.Combine(dir, "inc.sql") + "\n";
+                db.ExecuteScript(new StringReader(inc + inc));
+                Assert.Equal(12L, db.ExecuteScalar("select sum(a) from t where a <> {0}", 4));
             }
             finally
             {

@@ -37,6 +37,7 @@ namespace Tests.Network
             Assert.Equal(("fe80::1", 443), (host, port));
             Assert.Equal("[fe80::1]:443", NetworkUtilities.CombineHostAndPort("fe80::1", 443));
             Assert.Equal("server.corp:443", NetworkUtilities.CombineHostAndPort("server.corp", 443));
+            Assert.False(NetworkUtilities.IsValidHostOrIpWithOptionalPort("server.corp:99999999999"));
         }
 
         [Fact]

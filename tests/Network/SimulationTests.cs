@@ -16,6 +16,7 @@ namespace Tests.Network
             public SimulationObjectStatus Status { get; set; }
             public int Steps;
             public int FailAt = -1;
+            public bool FailWhenRead;
             public List<int> Done = new List<int>();
             public DateTime Start;
             public IEnumerable<ISimulationEvent> InitialEvents() { return new[] { new Step(this, Start, 0) }; }
@@ -31,7 +32,8 @@ namespace Tests.Network
             public IEnumerable<ISimulationEvent> Simulate()
             {
                 if (m_N == m_Host.FailAt)
-                    throw new InvalidOperationException("step failed");
+                    return m_Host.FailWhenRead ? new[] { 0 }.Select<int, ISimulationEvent>(_ => throw new InvalidOperationException("step failed"))
+                                               : throw new InvalidOperationException("step failed");
                 m_Host.Done.Add(m_N);
                 return m_N + 1 < m_Host.Steps ? new[] { new Step(m_Host, EventTime.AddMinutes(1), m_N + 1) } : new Step[0];
             }
@@ -68,9 +70,11 @@ namespace Tests.Network
         public void AFailingEventAbortsOnlyItsObjectWhenSoConfigured()
         {
             var hosts = Run(SimulationErrorContinuationMode.AbortSimulationObject,
-                new Host { Name = "bad", Steps = 4, FailAt = 1 }, new Host { Name = "good", Steps = 3 });
+                new Host { Name = "bad", Steps = 4, FailAt = 1 }, new Host { Name = "good", Steps = 3 },
+                new Host { Name = "lazy", Steps = 4, FailAt = 1, FailWhenRead = true });
             Assert.Equal(new[] { 0 }, hosts[0].Done);
             Assert.Equal(SimulationObjectStatus.Aborted, hosts[0].Status);
+            Assert.Equal(SimulationObjectStatus.Aborted, hosts[2].Status);
             Assert.Equal(new[] { 0, 1, 2 }, hosts[1].Done);
             Assert.Equal(SimulationObjectStatus.Done, hosts[1].Status);
         }

@@ -128,6 +128,15 @@ namespace Tests.PropertySets
         }
 
         [Fact]
+        public void AnEmptyListIsRenderedAndParsedBackEmpty()
+        {
+            var type = PropertySetTypeInfo.PropertyTypeRegistration("list(int)", null);
+            Assert.Equal("", type.Render(new List<int>()));
+            Assert.Empty((List<int>)type.Parse(""));
+            Assert.Equal(new List<int> { 1, 2 }, type.Parse(type.Render(new List<int> { 1, 2 })));
+        }
+
+        [Fact]
         public void FlattenedJsonViewCarriesValuesBackToASet()
         {
             var def = Definition();

@@ -58,5 +58,17 @@ namespace Tests.Utilities
             Assert.Equal("bob", m_Username.Value);
             File.Delete(file);
         }
+
+        [Fact]
+        public void NegatedSwitchPicksTheExactNameAmongPrefixMatches()
+        {
+            var t = CommandLineOption.Create<bool>("T", true, "t");
+            var template = CommandLineOption.Create<bool>("Template", true, "template");
+            var parser = new CommandLineParser(null, new[] { new CommandDescription { Options = CommandLineParser.Options(t, template),
+                MinArgs = 0, MaxArgs = 0, CommandHandler = (c, a) => { } } }) { Output = new StringWriter() };
+            Assert.True(parser.Execute(new[] { "/noT" }));
+            Assert.False(t.Value);
+            Assert.True(template.Value);
+        }
     }
 }

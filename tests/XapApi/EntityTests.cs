@@ -26,6 +26,10 @@ namespace Tests.XapApi
             a.InUse = true;
             Assert.Same(a, a.IfEnabled());
             Assert.Contains("ServerId esg1", a.ToString());
+
+            var role = new LoginRoleInfo { RoleName = "admins" };
+            Assert.False(role.DeepCompare(new LoginRoleInfo { LoginRoleInfoId = role.LoginRoleInfoId, RoleName = "operators" }));
+            Assert.True(new ActiveDirectoryInfo { DomainName = "corp.example" }.DeepCompare(new ActiveDirectoryInfo { DomainName = "corp.example" }));
         }
 
         [Fact]
@@ -39,6 +43,10 @@ namespace Tests.XapApi
             Assert.Equal(RemoteHostVersionStatus.UpToDate, host.VersionStatus);
             host.LastRecordedState = RemoteHostState.LostContact;
             Assert.Equal(RemoteHostVersionStatus.None, host.VersionStatus);
+
+            host.ConfigProperties.SetValue(RemoteHostConfigurationProperties.HostOsType, HostOsType.Linux);
+            host.ConfigProperties.SetValue(RemoteHostConfigurationProperties.BuildVersion, "");
+            Assert.False(host.SupportsAppLaunch);
         }
 
         [Fact]

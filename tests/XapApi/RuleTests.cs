@@ -34,6 +34,9 @@ namespace Tests.XapApi
             var rule = ResourceGroup.BuildActiveDirectoryRule(BindingGroupType.User, "corp.example", "ann@corp.example");
             Assert.True(ResourceGroup.TryParseActiveDirectoryRule(rule, out var type, out var domain, out var name));
             Assert.Equal((BindingGroupType.User, "corp.example", "ann@corp.example"), (type, domain, name));
+            rule = ResourceGroup.BuildActiveDirectoryRule(BindingGroupType.User, "corp.example", @"o'neil\x");
+            Assert.True(ResourceGroup.TryParseActiveDirectoryRule(rule, out type, out domain, out name));
+            Assert.Equal(@"o'neil\x", name);
             Assert.False(ResourceGroup.TryParseActiveDirectoryRule("AdRule('Custom', '', '')", out type, out domain, out name));
         }
 
