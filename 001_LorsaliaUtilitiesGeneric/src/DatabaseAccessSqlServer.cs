@@ -393,9 +393,9 @@ namespace Lorsalia.Utilities.Generic
 
             var f = new FileInfo(localTempName);
             var fs = f.GetAccessControl();
-            // Gives Everyone full control so the database service account can read the copied
+            // Gives Everyone read access so the database service account can read the copied
             // file.
-            fs.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow));
+            fs.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Read, AccessControlType.Allow));
             f.SetAccessControl(fs);
             try
             {
