@@ -374,9 +374,9 @@ namespace Lorsalia.Utilities.Generic
                 }
                 catch (SystemException e)
                 {
-                    // Running off the end of the numbered instances is detected by the exception
-                    // message text, so this depends on that wording.
-                    if (e.Message == "Instance '" + str + "' does not exist in the specified Category.")
+                    // Running off the end of the numbered instances is detected by asking the
+                    // category whether the instance exists, whatever the message's language.
+                    if (!PerformanceCounterCategory.InstanceExists(str, "Process", host))
                         break;
                     else
                         throw;
