@@ -505,14 +505,15 @@ namespace Lorsalia.Utilities.Generic
 			attributeName = "Authentication";
 			attributeVal = string.Format("user={0}, passcode={1}", username, passcode);
 
-			// The trial login sends a dummy first secret and then the passcode with the returned
-			// state key, so it exercises the two-step path; any non-failed result counts as valid.
+			// The trial login stores an empty first secret and then sends the passcode with the
+			// returned state key, so it exercises the two-step path; with Password the passcode is
+			// sent alone. Any non-failed result counts as valid.
 			if (valid && test && skipAuthentication && !TryValidate(attributeName, attributeVal, retval, ValidationError.CannotConnectToHost, delegate (ref ValidationError error)
 		{
             RadiusAuthenticationLayer radiusLayer = new RadiusAuthenticationLayer(hostName, port, sharedSecret, authMethod, sockTimeoutSeconds, retries, defaultDomain, sendUserDomain, RadiusAttributeType.NONE, RadiusAttributeType.NONE, null);
-				AuthenticationResult authStatus = radiusLayer.Authenticate(username, "not really a password", clientIp, null, false);
+				AuthenticationResult authStatus = authMethod == AuthMethod.Password ? null : radiusLayer.Authenticate(username, "", clientIp, null, false);
 
-				authStatus = radiusLayer.Authenticate(username, passcode, clientIp, authStatus.StateKey, false);
+				authStatus = radiusLayer.Authenticate(username, passcode, clientIp, authStatus?.StateKey, false);
 				if (authStatus.Status != AuthenticationStatus.Failed)
 					return null;
 

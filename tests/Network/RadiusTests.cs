@@ -164,6 +164,14 @@ server default {
                 errors.Select(e => e.Item2).ToArray());
         }
 
+        // The trial login of a combined method sends the passcode as the whole secret.
+        [Fact]
+        public void ValidateLogsInWithThePasscode()
+        {
+            Assert.Null(RadiusAuthenticationLayer.Validate("127.0.0.1", m_Server.Port, FreeRadiusServer.Secret,
+                RadiusAuthenticationLayer.AuthMethod.PasswordAndPasscode, 3, 1, null, false, "radtest", "right-pass"));
+        }
+
         [Fact]
         public void FirstStepOfACombinedMethodIsPendingWithoutTheServer()
         {
