@@ -203,9 +203,9 @@ namespace Lorsalia.Utilities.Generic
             }
             else
             {
-                // The value type must match exactly; a subclass or boxed int for a long key is
-                // rejected.
-                Debugging.AlwaysAssert<object, object>(UtilityError.CannotSetToBe, value.GetType() == key.ValueType, key, value);
+                // The value type must match exactly (for a Nullable key, its underlying type, as
+                // boxing leaves); a subclass or boxed int for a long key is rejected.
+                Debugging.AlwaysAssert<object, object>(UtilityError.CannotSetToBe, value.GetType() == (Nullable.GetUnderlyingType(key.ValueType) ?? key.ValueType), key, value);
             }
             m_Dict[key] = value;
         }
@@ -243,9 +243,8 @@ namespace Lorsalia.Utilities.Generic
                 return t.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             } else {
                 var txt = obj.ToString();
-                // Text with quotes is wrapped but inner quotes are not doubled, and text with only
-                // commas is not quoted.
-                if (txt.Contains('\"')) return "\"" + txt + "\"";
+                // Text with quotes or commas is wrapped, and inner quotes are doubled.
+                if (txt.Contains('\"') || txt.Contains(',')) return "\"" + txt.Replace("\"", "\"\"") + "\"";
                 return txt;
             }
         }

@@ -18,7 +18,7 @@ namespace Tests.Data
         public void SetsAreWrittenAsCsvWithTheUnionOfTheirColumns()
         {
             var a = new FeatureSet();
-            a.Set(Name, "say \"hi\"");
+            a.Set(Name, "say \"hi\", bye");
             a.Set(Port, 8468);
             var b = new FeatureSet();
             b.Set(Area, new Rectangle(1, 2, 3, 4));
@@ -26,7 +26,7 @@ namespace Tests.Data
             var txt = new StringWriter();
             FeatureSet.SaveAsCsv(new[] { a, b }, txt);
             var nl = txt.NewLine;
-            Assert.Equal("Tests.Data.Name,Tests.Data.Port,Tests.Data.Area" + nl + "\"say \"hi\"\",8468," + nl + ",1,\"1,2, 3x4\"" + nl, txt.ToString());
+            Assert.Equal("Tests.Data.Name,Tests.Data.Port,Tests.Data.Area" + nl + "\"say \"\"hi\"\", bye\",8468," + nl + ",1,\"1,2, 3x4\"" + nl, txt.ToString());
         }
 
         [Fact]
@@ -46,6 +46,8 @@ namespace Tests.Data
             Assert.Equal("UtilityError.CannotSetToBe", ex.TranslatableMessage.LogMessageDescriptorName);
             set.Set((FeatureId)Tint, null);
             Assert.Null(set.Get(Tint));
+            set.Set((FeatureId)Tint, Shade.Dark);
+            Assert.Equal(Shade.Dark, set.Get(Tint));
         }
     }
 }
