@@ -160,10 +160,10 @@ namespace Lorsalia.Utilities.Generic
 
                 // A "no" prefix is tried as a negation only when the whole token matched nothing,
                 // so an option whose name really starts with "no" still wins; the fallback
-                // considers only bool options, not bool?.
+                // considers bool and bool? options.
                 if (opts.Any() == false && boolCmd != null)
                 {
-                    opts = desc.Options.Where(op => op.OptionType == typeof(bool) && op.OptionName.ToLowerInvariant().StartsWith(boolCmd.ToLowerInvariant(), false, CultureInfo.InvariantCulture)).ToList();
+                    opts = desc.Options.Where(op => (op.OptionType == typeof(bool) || op.OptionType == typeof(bool?)) && op.OptionName.ToLowerInvariant().StartsWith(boolCmd.ToLowerInvariant(), false, CultureInfo.InvariantCulture)).ToList();
                     cmd = boolCmd;
                 }
 

@@ -64,11 +64,13 @@ namespace Tests.Utilities
         {
             var t = CommandLineOption.Create<bool>("T", true, "t");
             var template = CommandLineOption.Create<bool>("Template", true, "template");
-            var parser = new CommandLineParser(null, new[] { new CommandDescription { Options = CommandLineParser.Options(t, template),
+            var fast = CommandLineOption.Create<bool?>("Fast", null, "fast");
+            var parser = new CommandLineParser(null, new[] { new CommandDescription { Options = CommandLineParser.Options(t, template, fast),
                 MinArgs = 0, MaxArgs = 0, CommandHandler = (c, a) => { } } }) { Output = new StringWriter() };
-            Assert.True(parser.Execute(new[] { "/noT" }));
+            Assert.True(parser.Execute(new[] { "/noT", "/noFast" }));
             Assert.False(t.Value);
             Assert.True(template.Value);
+            Assert.False(fast.Value);
         }
     }
 }
