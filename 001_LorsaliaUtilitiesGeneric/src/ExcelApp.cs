@@ -111,7 +111,7 @@ namespace Lorsalia.Utilities.Generic {
             fileName = Path.GetFullPath(fileName);
             var format = XlFileFormat.xlExcel5;
             if (Path.GetExtension(fileName).ToUpper() == ".XLS") {
-                format = XlFileFormat.xlExcel5;
+                format = XlFileFormat.xlExcel8;
             } else if (Path.GetExtension(fileName).ToUpper() == ".CSV") {
                 format = XlFileFormat.xlCSV;
             } else if (Path.GetExtension(fileName).ToUpper() == ".XLSX") {
@@ -550,6 +550,11 @@ namespace Lorsalia.Utilities.Generic {
             // The header row is the part of row 1 that lies inside the used range.
             var headerRange = ExcelUtilities.IntersectRange(ws.Range["A1", "A1"].EntireRow, ws.UsedRange);
             var data = headerRange.Value2 as Object[,];
+            // A header row of one cell gives that cell's value, not an array.
+            if (data == null) {
+                data = (Object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
+                data[1, 1] = headerRange.Value2;
+            }
             var headerRow = data.GetLowerBound(0);
             var lastRow = data.GetUpperBound(0);
             var lastCol = data.GetUpperBound(1);

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace Microsoft.Office.Interop.Excel {
-    public enum XlFileFormat { xlCSV = 6, xlExcel5 = 39, xlOpenXMLWorkbook = 51 }
+    public enum XlFileFormat { xlCSV = 6, xlExcel5 = 39, xlOpenXMLWorkbook = 51, xlExcel8 = 56 }
     public enum XlSaveAsAccessMode { xlNoChange = 1 }
     public enum XlPlatform { xlWindows = 2 }
     public enum XlCorruptLoad { xlNormalLoad = 0 }
@@ -87,7 +87,7 @@ namespace Microsoft.Office.Interop.Excel {
         public void Activate() => App.Active = (Workbook)this;
         // Writes the workbook: xlOpenXMLWorkbook as an xlsx package, xlCSV as the active sheet's
         // used range (Local: in the current culture's list separator and numbers). The binary
-        // xlExcel5 format is not written. The other arguments change nothing here.
+        // xlExcel5 and xlExcel8 formats are not written. The other arguments change nothing here.
         public void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword, object ReadOnlyRecommended,
                            object CreateBackup, object AccessMode, object ConflictResolution, object AddToMru,
                            object TextCodepage, object TextVisualLayout, object Local) {

@@ -56,6 +56,17 @@ namespace Tests.Data
             var wb = xl.CreateWorkbook();
             var ex = Assert.Throws<TranslationException>(() => xl.SaveAs(wb, "out.txt"));
             Assert.Equal("UtilityException.ExtensionMustBeEitherCsvXlsOrXlsx", ex.TranslatableMessage.LogMessageDescriptorName);
+            // .xls is the Excel 97-2003 format, which the stand-in does not write.
+            Assert.Contains("xlExcel8", Assert.Throws<System.NotSupportedException>(() => xl.SaveAs(wb, "out.xls")).Message);
+        }
+
+        [Fact]
+        public void ASingleColumnSheetHasItsHeader()
+        {
+            var xl = Excel();
+            xl.CreateWorkbook();
+            xl.SendToExcel(null, new[] { "N" }, new[] { new Dictionary<string, object> { ["N"] = 1 } });
+            Assert.Equal(new Dictionary<string, int> { ["N"] = 1 }, xl.ColumnHeaders());
         }
     }
 }
