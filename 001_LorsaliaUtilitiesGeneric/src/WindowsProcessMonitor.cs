@@ -288,16 +288,17 @@ namespace Lorsalia.Utilities.Generic
       if (CheckFilter(info))
       {
         // Exceptions from Start subscribers are swallowed. End subscribers are not wrapped this
-        // way.
+        // way: their exceptions end in ProcessEndHandler's task.
         try { Start?.Invoke(this, info); } catch { }
       }
     }
 
     /// <summary>
     /// Runs on the thread pool. When the start entry is missing or has a different name, it waits
-    /// briefly for ProcessStartedHandler to add it.
+    /// briefly for ProcessStartedHandler to add it. An exception stays in the returned task, as
+    /// one from ProcessStartedHandler stays in its own.
     /// </summary>
-    async void ProcessEndHandler(ManagementBaseObject e)
+    async Task ProcessEndHandler(ManagementBaseObject e)
     {
       var processName = e.Properties["ProcessName"].Value.ToString();
       // WMI gives ProcessID as a boxed UInt32. Unboxing must use that exact type before the int
