@@ -273,39 +273,52 @@ namespace Lorsalia.Connect.PrecheckService
                                                                                      System.IO.Pipes.PipeTransmissionMode.Byte,
                                                                                      System.IO.Pipes.PipeOptions.Asynchronous))
             {
-                var waitResult = activeDirScannerServiceHostStream.BeginWaitForConnection(null, null);
-
-                var waitHandles = new System.Threading.WaitHandle[] { m_StopEvent, waitResult.AsyncWaitHandle };
-                var signaledWaitHandleIndex = System.Threading.WaitHandle.WaitAny(waitHandles);
-
-                if (waitHandles[signaledWaitHandleIndex] == m_StopEvent)
-                {
-                    return;
-                }
-
-                activeDirScannerServiceHostStream.EndWaitForConnection(waitResult);
-
+                // Each client is served until it closes the pipe; the pipe then waits for the next
+                // one, until the service stops.
                 while (true)
                 {
-                    var installerData = Lorsalia.Utilities.Generic.SerializationUtilities.ReadObject<Lorsalia.Connect.PreInstallationCheckUtilities.InstallationPrecheckerData>
-                        (activeDirScannerServiceHostStream);
+                    var waitResult = activeDirScannerServiceHostStream.BeginWaitForConnection(null, null);
 
-                    if (installerData == null)
-                        break;
+                    var waitHandles = new System.Threading.WaitHandle[] { m_StopEvent, waitResult.AsyncWaitHandle };
+                    var signaledWaitHandleIndex = System.Threading.WaitHandle.WaitAny(waitHandles);
 
-                    var installationChecks = new Lorsalia.Connect.PreInstallationCheckUtilities.InstallationPrechecker(installerData);
+                    if (waitHandles[signaledWaitHandleIndex] == m_StopEvent)
+                    {
+                        return;
+                    }
 
-                    System.Xml.Linq.XElement resultsXml;
+                    activeDirScannerServiceHostStream.EndWaitForConnection(waitResult);
+
                     try
                     {
-                        resultsXml = installationChecks.RunActiveDirectoryTests();
-                    }
-                    catch (System.Exception ex)
-                    {
-                        resultsXml = new System.Xml.Linq.XElement("ToplevelException", ex.ToString());
-                    }
+                        while (true)
+                        {
+                            var installerData = Lorsalia.Utilities.Generic.SerializationUtilities.ReadObject<Lorsalia.Connect.PreInstallationCheckUtilities.InstallationPrecheckerData>
+                                (activeDirScannerServiceHostStream);
 
-                    Lorsalia.Utilities.Generic.SerializationUtilities.SendXml(activeDirScannerServiceHostStream, resultsXml);
+                            if (installerData == null)
+                                break;
+
+                            var installationChecks = new Lorsalia.Connect.PreInstallationCheckUtilities.InstallationPrechecker(installerData);
+
+                            System.Xml.Linq.XElement resultsXml;
+                            try
+                            {
+                                resultsXml = installationChecks.RunActiveDirectoryTests();
+                            }
+                            catch (System.Exception ex)
+                            {
+                                resultsXml = new System.Xml.Linq.XElement("ToplevelException", ex.ToString());
+                            }
+
+                            Lorsalia.Utilities.Generic.SerializationUtilities.SendXml(activeDirScannerServiceHostStream, resultsXml);
+                        }
+                    }
+                    catch (System.IO.IOException)
+                    {
+                        // The client closed the pipe while its request was read or its answer sent.
+                    }
+                    activeDirScannerServiceHostStream.Disconnect();
                 }
             }
 
