@@ -549,11 +549,12 @@ namespace Lorsalia.Utilities.Generic {
             var ws = m_Excel.ActiveSheet as _Worksheet;
             // The header row is the part of row 1 that lies inside the used range.
             var headerRange = ExcelUtilities.IntersectRange(ws.Range["A1", "A1"].EntireRow, ws.UsedRange);
-            var data = headerRange.Value2 as Object[,];
+            object value = headerRange.Value2;
+            var data = value as Object[,];
             // A header row of one cell gives that cell's value, not an array.
             if (data == null) {
                 data = (Object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
-                data[1, 1] = headerRange.Value2;
+                data[1, 1] = value;
             }
             var headerRow = data.GetLowerBound(0);
             var lastRow = data.GetUpperBound(0);
